@@ -1,0 +1,121 @@
+using UnityEngine;
+using DEBUG = UnityEngine.Debug;
+
+/// <summary>
+/// لطفا از مقایر عددی در این فهرست استفاده نشود چون قبلا مشخص شده است و تغییرب
+/// می تواند مشکل زا باشد. در صومرت نیاز صرفا با ارز شیابی این فهرست با فهرس قبلی
+/// تغییر را امن نمایید
+/// </summary>
+public enum AEvent : int
+{
+    /// <summary>
+    /// No member has an explicit value, so app_open is 0 and each member after it is one more.
+    /// Inserting in the middle renumbers everything below, so new events go after the last line.
+    /// </summary>
+    app_open,
+    app_start,
+    app_close,
+    app_minimize,
+    tutorial_start,
+    tutorial_step,
+    tutorial_finish,
+    ftue_invite_success,
+    ftue_invite_failed,
+    ftue_invite_close,
+    ftue_story_open,
+    ftue_story_load,
+    ftue_story_end,
+    ftue_story_back,
+    profile_open,
+    profile_back,
+    profile_enter_name,
+    profile_invite_friend,
+    profile_writer,
+    profile_writer_signup,
+    daily_reward_popup,
+    daily_reward_claim,
+    daily_reward_back,
+    sink_source,
+    /// <summary>
+    /// Casing is not uniform: the Setting_ members start with a capital while story_settings_
+    /// members do not. Renaming to fix casing changes each member's ToString() text.
+    /// </summary>
+    Setting_open,
+    Setting_back,
+    Setting_music_on,
+    Setting_music_off,
+    Setting_rules,
+    Setting_support,
+    Setting_survey,
+    vitrin_story,
+    shop_open,
+    shop_select_pack,
+    purchase_success,
+    purchase_failed,
+    shop_close,
+    preview_popup,
+    preview_start,
+    preview_continue,
+    preview_reset_popup,
+    preview_reset_success,
+    preview_reset_failed,
+    preview_nextpage,
+    preview_previusepage,
+    preview_opinion,
+    opinion_rate,
+    opinion_comment,
+    opinion_confirm,
+    preview_back,
+    preview_report_story,
+    story_load,
+    story_open,
+    story_progress_tap,
+    story_select,
+    story_settings_back,
+    story_choice,
+    story_hair,
+    story_body,
+    story_shop_item_failed,
+    story_shop_item_success,
+    story_type_name,
+    story_reward,
+    story_settings_open,
+    story_settings_share,
+    story_settings_music_off,
+    story_settings_music_on,
+    story_close,
+    story_back,
+    story_end,
+    low_currency,
+    low_currency_shop_success,
+    low_currency_shop_failed,
+    low_currency_ad,
+    low_currency_close,
+    season_rating_popup,
+    season_rating,
+    server_error,
+    subscription,
+    unsubscription,
+    flag_first_open,
+    flag_first_purchase,
+    flag_first_ad_finished,
+    flag_first_chapter_load,
+    flag_first_book_end,
+    flag_first_chapter_complete,
+    flag_5chapter_complete,
+    flag_10chapter_complete,
+    flag_15chapter_complete,
+    flag_20chapter_complete,
+    /// <summary>
+    /// These eight members form two groups of four with the same pattern and different suffixes.
+    /// Keep the groups together when adding another suffix.
+    /// </summary>
+    subscription_gp_4kh,
+    subscription_failed_gp_4kh,
+    unsubscription_gp_4kh,
+    unsubscription_failed_gp_4kh,
+    subscription_gp_ha,
+    subscription_failed_gp_ha,
+    unsubscription_gp_ha,
+    unsubscription_failed_gp_ha,
+}
