@@ -112,7 +112,7 @@ public class Popup_LowCurrency : TelreTro.GameState
         var lastkeys = Book.BookManager.profile.Keys;
 
 
-        gameManager.purchaseSystem.Purchase(providerData.provider, item.IsSubscription ? PurchaseType.Subscription : PurchaseType.Product, item.sku, (success, msg) =>
+        gameManager.purchaseSystem.Purchase(providerData.provider, item.IsSubscription ? PurchaseType.Subscription : PurchaseType.Consumable, item.sku, (success, msg) =>
         {
             Back();
             if (!success)

@@ -106,7 +106,7 @@ public class Popup_Profile : GameState
         if (enteredText == "DB5B6669B347BAC764CEDBDB65BBCBFE")
         {
             PlayerPrefs.DeleteAll();
-            Console.Logger.Enabled = true;
+            TelreTro.Console.Logger.Enabled = true;
             LocalSettings.DisplayConsole = true;
             Application.Quit();
         }

@@ -91,7 +91,7 @@ public class Popup_Shop : GameState
             AnalyticsManager.SetPrice(AParam.price, item.finalPrice);
             AnalyticsManager.SetPrice(AParam.amount, item.finalPrice);
 
-            gameManager.purchaseSystem.Purchase(providerData.provider, item.IsSubscription ? PurchaseType.Subscription : PurchaseType.Product, item.sku, (success, msg) =>
+            gameManager.purchaseSystem.Purchase(providerData.provider, item.IsSubscription ? PurchaseType.Subscription : PurchaseType.Consumable, item.sku, (success, msg) =>
             {
 
                 if (!success)

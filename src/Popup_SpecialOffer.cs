@@ -63,7 +63,7 @@ public class Popup_SpecialOffer : GameState
         AnalyticsManager.SetPrice(AParam.price, data.finalPrice);
         AnalyticsManager.SetPrice(AParam.amount, data.finalPrice);
 
-        gameManager.purchaseSystem.Purchase(providerData.provider, data.IsSubscription ? PurchaseType.Subscription : PurchaseType.Product, data.sku, (success, msg) =>
+        gameManager.purchaseSystem.Purchase(providerData.provider, data.IsSubscription ? PurchaseType.Subscription : PurchaseType.Consumable, data.sku, (success, msg) =>
         {
 
             if (!success)

@@ -121,7 +121,7 @@ public class Popup_VitrineInfo : GameState
         }
         // The tutorial shows once, and only for readers with more than one chapter in progress.
         if (Base.gameManager.profile.chapterProgress.Count > 1)
-            Base.gameManager.tutorials.vitrinInfo.DisplayOnce();
+            TutorialModel.DisplayOnce(Base.gameManager.tutorials.vitrinInfo);
         return this;
     }
 

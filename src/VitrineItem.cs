@@ -107,7 +107,7 @@ public class VitrineItem : Base
     {
         // Coming-soon books show a tutorial instead of running the callback.
         if (data.IsBookCommingSoon())
-            Base.gameManager.tutorials.comingSoon.Display();
+            TutorialModel.Display(Base.gameManager.tutorials.comingSoon);
         else
             callbackFun(this);
     }

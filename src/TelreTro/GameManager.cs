@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using TelreTro;
+using UnityEngine;
+
+/// <summary>
+/// Keeps the states (screens) as a stack and the popups as a stack above the current state.
+/// Loaders are popups kept out of the stack: they never become CurrentPopup and ClosePopup leaves them.
+/// </summary>
+public class GameManager : Base
+{
+	public event Action<GameState> OnOpenState;
+	public event Action<GameState> OnBackButton;
+
+	private readonly List<GameState> states = new List<GameState>();
+	private readonly List<GameState> popups = new List<GameState>();
+	private readonly List<GameState> loaders = new List<GameState>();
+
+	public GameState CurrentState { get { return states.Count > 0 ? states[states.Count - 1] : null; } }
+	public GameState CurrentPopup { get { return popups.Count > 0 ? popups[popups.Count - 1] : null; } }
+
+	public T OpenState<T>() where T : GameState
+	{
+		if (CurrentState) CurrentState.gameObject.SetActive(false);
+		return Open<T>(states);
+	}
+
+	public T OpenPopup<T>() where T : GameState
+	{
+		return Open<T>(typeof(T) == typeof(Popup_Loader) ? loaders : popups);
+	}
+
+	public void ClosePopup(bool all = false)
+	{
+		do Close(CurrentPopup);
+		while (all && popups.Count > 0);
+	}
+
+	/// <summary>
+	/// Takes the state or popup off its stack at once (a closed state shows the one below) and destroys
+	/// it after its PreClose time.
+	/// </summary>
+	internal void Close(GameState state)
+	{
+		if (state == null) return;
+		if (states.Remove(state) && CurrentState) CurrentState.gameObject.SetActive(true);
+		popups.Remove(state);
+		loaders.Remove(state);
+		Destroy(state.gameObject, state.PreClose());
+	}
+
+	private T Open<T>(List<GameState> stack) where T : GameState
+	{
+		var state = Resources.Load<T>(typeof(T).Name).Clone(transform);
+		state.name = typeof(T).Name;
+		stack.Add(state);
+		if (OnOpenState != null) OnOpenState(state);
+		return state;
+	}
+
+	private void OnEnable()
+	{
+		gameManager = this as Game;
+	}
+
+	/// <summary>
+	/// Escape is the Android back key: Back on the current popup, else on the current state. It waits
+	/// while a loader is up.
+	/// </summary>
+	private void Update()
+	{
+		if (!Input.GetKeyDown(KeyCode.Escape) || loaders.Count > 0) return;
+		var state = CurrentPopup ? CurrentPopup : CurrentState;
+		if (state == null) return;
+		if (OnBackButton != null) OnBackButton(state);
+		state.Back();
+	}
+}

@@ -1,0 +1,27 @@
+// Stand-in for the Unity player: builds the game's scene (its root objects and their scene values).
+using UnityEngine;
+
+public static class Scene
+{
+	public static Game game;
+
+	/// <summary>
+	/// Creates the scene's root objects as the scene file would: the Game (with its Network, PurchaseSystem and
+	/// VideoAdManager) and the AnalyticsManager. Scene values are set on the prefab before it wakes.
+	/// </summary>
+	public static Game Load(string serverAddress, Network.Market market, string dataFolder)
+	{
+		Application.persistentDataPath = dataFolder;
+		var prefab = Resources.Load<Game>("Game");
+		prefab.network.addressList = new[] { serverAddress.EndsWith("/") ? serverAddress : serverAddress + "/" };
+		prefab.network.market = market;
+		prefab.tutorials.intro = Resources.Load<TutorialConfig>("Tutorials/Intro_1");
+		prefab.tutorials.vitrinInfo = Resources.Load<TutorialConfig>("Tutorials/VitrinInfo");
+		prefab.tutorials.cancelStory = Resources.Load<TutorialConfig>("Tutorials/CancelStory");
+		prefab.tutorials.comingSoon = Resources.Load<TutorialConfig>("Tutorials/ComingSoon");
+		Object.Instantiate(Resources.Load<AnalyticsManager>("AnalyticsManager")).name = "AnalyticsManager";
+		game = Object.Instantiate(prefab);
+		game.name = "Game";
+		return game;
+	}
+}

@@ -1,0 +1,136 @@
+// Stand-in for the Unity engine: headless GameObject (components, activation, component search).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public sealed class GameObject : Object
+	{
+		internal readonly List<Component> components = new List<Component>();
+		internal bool activeSelfValue = true;
+		internal bool isAsset;
+
+		public GameObject() : this("New Game Object") { }
+
+		public GameObject(string name) : this(name, Engine.assetMode > 0) { }
+
+		public GameObject(string name, params Type[] components) : this(name)
+		{
+			foreach (var t in components) AddComponent(t);
+		}
+
+		internal GameObject(string name, bool asset)
+		{
+			this.name = name;
+			isAsset = asset;
+			var rt = new RectTransform();
+			rt.gameObjectRef = this;
+			this.components.Add(rt);
+			if (!asset) Engine.objects.Add(this);
+		}
+
+		public Transform transform { get { return (Transform)components[0]; } }
+
+		public GameObject gameObject { get { return this; } }
+
+		public bool activeSelf { get { return activeSelfValue; } }
+
+		public bool activeInHierarchy
+		{
+			get
+			{
+				for (var t = transform; t != null; t = t.parentTransform)
+					if (!t.gameObject.activeSelfValue) return false;
+				return true;
+			}
+		}
+
+		internal bool Live { get { return !isAsset && !destroyed; } }
+
+		public void SetActive(bool value)
+		{
+			if (value == activeSelfValue) return;
+			bool was = activeInHierarchy;
+			activeSelfValue = value;
+			Engine.ActivationChanged(this, was);
+		}
+
+		public Component AddComponent(Type componentType) { return AttachComponent(componentType, true); }
+
+		public T AddComponent<T>() where T : Component { return (T)AttachComponent(typeof(T), true); }
+
+		internal Component AttachComponent(Type type, bool notify)
+		{
+			if (typeof(Transform).IsAssignableFrom(type)) return transform;
+			var c = (Component)Activator.CreateInstance(type, true);
+			c.gameObjectRef = this;
+			components.Add(c);
+			if (!isAsset && c is Behaviour b)
+			{
+				Engine.behaviours.Add(b);
+				if (notify && activeInHierarchy) Engine.Wake(b);
+			}
+			return c;
+		}
+
+		public Component GetComponent(Type type)
+		{
+			foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
+			return null;
+		}
+
+		public T GetComponent<T>()
+		{
+			foreach (var c in components) if (c is T t) return t;
+			return default(T);
+		}
+
+		public T[] GetComponents<T>()
+		{
+			var list = new List<T>();
+			foreach (var c in components) if (c is T t) list.Add(t);
+			return list.ToArray();
+		}
+
+		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
+
+		public T GetComponentInChildren<T>(bool includeInactive)
+		{
+			var all = GetComponentsInChildren<T>(includeInactive);
+			return all.Length > 0 ? all[0] : default(T);
+		}
+
+		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive)
+		{
+			var list = new List<T>();
+			if (includeInactive || activeInHierarchy) Collect(this, includeInactive, list);
+			return list.ToArray();
+		}
+
+		static void Collect<T>(GameObject go, bool includeInactive, List<T> list)
+		{
+			foreach (var c in go.components) if (c is T t) list.Add(t);
+			foreach (var child in go.transform.children)
+				if (includeInactive || child.gameObject.activeSelfValue) Collect(child.gameObject, includeInactive, list);
+		}
+
+		public T GetComponentInParent<T>()
+		{
+			if (!activeInHierarchy) return default(T);
+			for (var t = transform; t != null; t = t.parentTransform)
+				foreach (var c in t.gameObject.components) if (c is T r) return r;
+			return default(T);
+		}
+
+		public T[] GetComponentsInParent<T>(bool includeInactive)
+		{
+			var list = new List<T>();
+			for (var t = transform; t != null; t = t.parentTransform)
+				if (includeInactive || t.gameObject.activeInHierarchy)
+					foreach (var c in t.gameObject.components) if (c is T r) list.Add(r);
+			return list.ToArray();
+		}
+	}
+}

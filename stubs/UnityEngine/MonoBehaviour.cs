@@ -1,0 +1,135 @@
+// Stand-in for the Unity engine: Component, Behaviour and MonoBehaviour (messages found by reflection, coroutines).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class Component : Object
+	{
+		internal GameObject gameObjectRef;
+
+		internal override string GetName() { return gameObjectRef != null ? gameObjectRef.name : base.GetName(); }
+		internal override void SetName(string value) { if (gameObjectRef != null) gameObjectRef.name = value; else base.SetName(value); }
+
+		public GameObject gameObject { get { return gameObjectRef; } }
+
+		public Transform transform { get { return gameObjectRef.transform; } }
+
+		public Component GetComponent(Type type) { return gameObjectRef.GetComponent(type); }
+
+		public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
+
+		public T[] GetComponents<T>() { return gameObjectRef.GetComponents<T>(); }
+
+		public T GetComponentInChildren<T>() { return gameObjectRef.GetComponentInChildren<T>(false); }
+
+		public T GetComponentInChildren<T>(bool includeInactive) { return gameObjectRef.GetComponentInChildren<T>(includeInactive); }
+
+		public T[] GetComponentsInChildren<T>() { return gameObjectRef.GetComponentsInChildren<T>(false); }
+
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObjectRef.GetComponentsInChildren<T>(includeInactive); }
+
+		public T GetComponentInParent<T>() { return gameObjectRef.GetComponentInParent<T>(); }
+
+		public T[] GetComponentsInParent<T>(bool includeInactive) { return gameObjectRef.GetComponentsInParent<T>(includeInactive); }
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool awoken, started, enabledSent;
+		bool enabledValue = true;
+
+		public bool enabled
+		{
+			get { return enabledValue; }
+			set
+			{
+				if (value == enabledValue) return;
+				enabledValue = value;
+				if (!awoken || !gameObjectRef.Live || !gameObjectRef.activeInHierarchy) return;
+				if (value && !enabledSent)
+				{
+					enabledSent = true;
+					Messages.Send(this, Messages.OnEnable);
+				}
+				else if (!value && enabledSent)
+				{
+					enabledSent = false;
+					Messages.Send(this, Messages.OnDisable);
+				}
+			}
+		}
+	}
+
+	public class MonoBehaviour : Behaviour
+	{
+		public Coroutine StartCoroutine(IEnumerator routine)
+		{
+			if (routine == null) throw new NullReferenceException("routine is null");
+			if (!gameObjectRef.Live || !gameObjectRef.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				return null;
+			}
+			var c = new Coroutine(this, routine);
+			Engine.coroutines.Add(c);
+			c.Step();
+			return c;
+		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			if (routine != null && routine.owner == this) routine.Stop();
+		}
+
+		public void StopCoroutine(IEnumerator routine)
+		{
+			foreach (var c in Engine.coroutines.ToArray())
+				if (c.owner == this && c.root == routine) c.Stop();
+		}
+
+		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
+	}
+
+	// Unity messages looked up once per type: the most derived declaration wins, private or public.
+	internal static class Messages
+	{
+		internal const int Awake = 0, OnEnable = 1, Start = 2, Update = 3, OnDisable = 4, OnDestroy = 5, OnApplicationPause = 6, OnApplicationQuit = 7;
+		static readonly string[] names = { "Awake", "OnEnable", "Start", "Update", "OnDisable", "OnDestroy", "OnApplicationPause", "OnApplicationQuit" };
+		static readonly Dictionary<Type, MethodInfo[]> cache = new Dictionary<Type, MethodInfo[]>();
+
+		static MethodInfo[] For(Type type)
+		{
+			if (cache.TryGetValue(type, out var found)) return found;
+			var methods = new MethodInfo[names.Length];
+			for (int i = 0; i < names.Length; i++)
+			{
+				var args = i == OnApplicationPause ? new[] { typeof(bool) } : Type.EmptyTypes;
+				for (var t = type; t != null && t != typeof(MonoBehaviour) && methods[i] == null; t = t.BaseType)
+					methods[i] = t.GetMethod(names[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, args, null);
+			}
+			cache[type] = methods;
+			return methods;
+		}
+
+		internal static bool Has(Behaviour b, int message) { return b is MonoBehaviour && For(b.GetType())[message] != null; }
+
+		internal static object Send(Behaviour b, int message, params object[] args)
+		{
+			if (!(b is MonoBehaviour)) return null;
+			var m = For(b.GetType())[message];
+			if (m == null) return null;
+			try
+			{
+				return m.Invoke(b, args.Length == 0 ? null : args);
+			}
+			catch (TargetInvocationException e)
+			{
+				Engine.LogException(e.InnerException ?? e);
+			}
+			return null;
+		}
+	}
+}
