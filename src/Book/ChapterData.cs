@@ -31,16 +31,12 @@ namespace Book
 	{
 		public enum DialogType { Empty, Normall, SelectCharacter, SelectBody, SelectHair, SetName }
 
-		// State_BookView takes 0 for no speaker and -1 for none yet, so these are -2 and -3.
-		public const int Narrator = -2;
-		public const int Player = -3;
-
 		public int id;
 		public DialogType type;
-		public int character; // Narrator, Player or a chapter character's id (> 0)
+		public int character; // 0: the narrator, -1: the player, else a chapter character's id
 		public int face; // face of the speaker
 		public string text = string.Empty; // {name} is the player's name
-		public int next; // 0 without choices: the chapter ends here
+		public int next; // 0 without choices: the chapter ends here (this text is not shown)
 		public float time; // seconds to choose, 0: no timer
 		public int music; // MusicData id, 0: keep playing
 		public int background; // BackgroundData id, 0: keep
@@ -52,9 +48,10 @@ namespace Book
 		public bool HasChoices => choices != null && choices.Count > 0;
 		public bool IsEnd => next == 0 && !HasChoices;
 		public bool HasParameter => p != null && p.Length > 0;
-		public bool CharacterIsPlayer => character == Player;
-		public bool CharacterIsNarative => character == Narrator;
-		public int CharacterId => character;
+		public bool CharacterIsPlayer => character == -1;
+		public bool CharacterIsNarative => character == 0;
+		// State_BookView takes 0 for no speaker and -1 for none yet: the narrator and the player get ids of their own.
+		public int CharacterId => CharacterIsNarative ? -2 : CharacterIsPlayer ? -3 : character;
 		public int CharacterFace => face;
 		public int MusicId => music;
 		public int BackgroundId => background;

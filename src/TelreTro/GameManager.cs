@@ -5,7 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// Keeps the states (screens) as a stack and the popups as a stack above the current state.
-/// Loaders are popups kept out of the stack: they never become CurrentPopup and ClosePopup leaves them.
+/// Loaders are popups kept beside the stack: never CurrentPopup, left by ClosePopup(), closed by ClosePopup(true).
 /// </summary>
 public class GameManager : Base
 {
@@ -34,6 +34,7 @@ public class GameManager : Base
 	{
 		do Close(CurrentPopup);
 		while (all && popups.Count > 0);
+		if (all) foreach (var loader in loaders.ToArray()) Close(loader);
 	}
 
 	/// <summary>
@@ -43,10 +44,11 @@ public class GameManager : Base
 	internal void Close(GameState state)
 	{
 		if (state == null) return;
+		var delay = state.PreClose();
 		if (states.Remove(state) && CurrentState) CurrentState.gameObject.SetActive(true);
 		popups.Remove(state);
 		loaders.Remove(state);
-		Destroy(state.gameObject, state.PreClose());
+		Destroy(state.gameObject, delay);
 	}
 
 	private T Open<T>(List<GameState> stack) where T : GameState
@@ -64,12 +66,11 @@ public class GameManager : Base
 	}
 
 	/// <summary>
-	/// Escape is the Android back key: Back on the current popup, else on the current state. It waits
-	/// while a loader is up.
+	/// Escape is the Android back key: Back on the current popup, else on the current state.
 	/// </summary>
 	private void Update()
 	{
-		if (!Input.GetKeyDown(KeyCode.Escape) || loaders.Count > 0) return;
+		if (!Input.GetKeyDown(KeyCode.Escape)) return;
 		var state = CurrentPopup ? CurrentPopup : CurrentState;
 		if (state == null) return;
 		if (OnBackButton != null) OnBackButton(state);

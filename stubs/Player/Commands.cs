@@ -72,7 +72,15 @@ public static class Commands
 		var method = words[0].Substring(dot + 1);
 		var args = words.Skip(1).ToArray();
 		var info = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
-		if (info == null) throw new Exception(target.GetType().Name + " has no " + method + " taking " + args.Length);
+		if (info == null)
+		{
+			// A button that the code wires with listeners is tapped by its field's name.
+			var field = target.GetType().GetField(method, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+			var button = field?.GetValue(target) is Component part ? part.GetComponentInChildren<Button>() : (field?.GetValue(target) as GameObject)?.GetComponentInChildren<Button>();
+			if (button == null) throw new Exception(target.GetType().Name + " has no " + method + " taking " + args.Length);
+			if (button.interactable) button.onClick.Invoke();
+			return string.Empty;
+		}
 		var values = info.GetParameters().Select((p, i) => Convert(args[i], p.ParameterType)).ToArray();
 		info.Invoke(target, values);
 		return string.Empty;

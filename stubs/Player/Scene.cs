@@ -19,6 +19,13 @@ public static class Scene
 		prefab.tutorials.vitrinInfo = Resources.Load<TutorialConfig>("Tutorials/VitrinInfo");
 		prefab.tutorials.cancelStory = Resources.Load<TutorialConfig>("Tutorials/CancelStory");
 		prefab.tutorials.comingSoon = Resources.Load<TutorialConfig>("Tutorials/ComingSoon");
+		// Parts that the prefabs carry beside the fields their scripts name.
+		prefab.gameObject.AddComponent<Canvas>();
+		Resources.Load<State_BookView>("State_BookView").gameObject.AddComponent<MusicPlayer>();
+		Resources.Load<State_Vitrine>("State_Vitrine").nativeBanner.AddComponent<UnityEngine.UI.Button>();
+		Resources.Load<Popup_SpecialOffer>("Popup_SpecialOffer").tutorialDialog.gameObject.AddComponent<SimpleAnimation>();
+		foreach (var item in Resources.Load<Popup_DailyReward>("Popup_DailyReward").GetComponentsInChildren<DailyRewardItem>(true))
+			item.claimButton.gameObject.AddComponent<Animation>();
 		Object.Instantiate(Resources.Load<AnalyticsManager>("AnalyticsManager")).name = "AnalyticsManager";
 		game = Object.Instantiate(prefab);
 		game.name = "Game";

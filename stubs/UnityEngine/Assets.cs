@@ -27,25 +27,14 @@ namespace UnityEngine
 
 	public sealed class Sprite : Object
 	{
-		[SerializeField] Texture2D m_Texture;
-		[SerializeField] Rect m_Rect;
-
 		Sprite() { }
 
-		public Texture2D texture { get { return m_Texture; } }
-
-		public Rect rect { get { return m_Rect; } }
-
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-		{
-			return new Sprite { m_Texture = texture, m_Rect = rect, name = texture != null ? texture.name : "" };
-		}
+		// Nothing is drawn, so the sprite keeps only the texture's name.
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { name = texture != null ? texture.name : "" }; }
 	}
 
 	public class Material : Object
 	{
-		public Material(Material source) { name = source.name; }
-
 		Material() { }
 	}
 
@@ -54,8 +43,6 @@ namespace UnityEngine
 		[SerializeField] int m_LineHeight = 16;
 
 		public Font() { }
-
-		public Font(string name) { this.name = name; }
 
 		public int lineHeight { get { return m_LineHeight; } }
 	}

@@ -31,7 +31,7 @@ namespace UnityEngine
 
 		public static void PressKey(KeyCode key) { pendingKeys.Add(key); }
 
-		// Sends OnApplicationPause(paused) to every live behaviour, as Unity does when the app goes to the background and back.
+		// Sends OnApplicationPause(paused) to every active behaviour, as Unity does when the app goes to the background and back.
 		public static void Pause(bool paused) { SendToAll(Messages.OnApplicationPause, paused); }
 
 		public static void Frame(float deltaTime)
@@ -82,6 +82,7 @@ namespace UnityEngine
 		{
 			foreach (var go in Roots) DestroyNow(go);
 			Resources.Clear();
+			PlayerPrefs.Reload();
 			objects.Clear();
 			behaviours.Clear();
 			coroutines.Clear();
@@ -100,7 +101,7 @@ namespace UnityEngine
 		internal static void SendToAll(int message, params object[] args)
 		{
 			foreach (var b in behaviours.ToArray())
-				if (b.awoken && !b.destroyed && b.gameObject.Live) Messages.Send(b, message, args);
+				if (b.awoken && !b.destroyed && b.gameObject.Live && b.gameObject.activeInHierarchy) Messages.Send(b, message, args);
 		}
 
 		internal static void LogException(Exception e) { Console.Out.WriteLine("Exception: " + e); }

@@ -65,6 +65,8 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.gameObjectRef = this;
 			components.Add(c);
+			// A component added to a prefab asset is filled like a placeholder (prefabs here have no data of their own).
+			if (isAsset && notify) Placeholder.Fill(c, this, 2, 0);
 			if (!isAsset && c is Behaviour b)
 			{
 				Engine.behaviours.Add(b);
@@ -83,13 +85,6 @@ namespace UnityEngine
 		{
 			foreach (var c in components) if (c is T t) return t;
 			return default(T);
-		}
-
-		public T[] GetComponents<T>()
-		{
-			var list = new List<T>();
-			foreach (var c in components) if (c is T t) list.Add(t);
-			return list.ToArray();
 		}
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }

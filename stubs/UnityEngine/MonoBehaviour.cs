@@ -21,8 +21,6 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
 
-		public T[] GetComponents<T>() { return gameObjectRef.GetComponents<T>(); }
-
 		public T GetComponentInChildren<T>() { return gameObjectRef.GetComponentInChildren<T>(false); }
 
 		public T GetComponentInChildren<T>(bool includeInactive) { return gameObjectRef.GetComponentInChildren<T>(includeInactive); }
@@ -113,8 +111,6 @@ namespace UnityEngine
 			cache[type] = methods;
 			return methods;
 		}
-
-		internal static bool Has(Behaviour b, int message) { return b is MonoBehaviour && For(b.GetType())[message] != null; }
 
 		internal static object Send(Behaviour b, int message, params object[] args)
 		{

@@ -13,6 +13,8 @@ namespace UnityEngine
 		static Dictionary<string, KeyValuePair<string, string>> values;
 		static string loadedFrom;
 
+		internal static void Reload() { values = null; }
+
 		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "playerprefs.json"); } }
 
 		static Dictionary<string, KeyValuePair<string, string>> Values
@@ -42,19 +44,13 @@ namespace UnityEngine
 
 		public static int GetInt(string key, int defaultValue) { var v = Get(key, "i"); return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture); }
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
-
 		public static void SetInt(string key, int value) { Set(key, "i", value.ToString(CultureInfo.InvariantCulture)); }
 
 		public static float GetFloat(string key, float defaultValue) { var v = Get(key, "f"); return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture); }
 
-		public static float GetFloat(string key) { return GetFloat(key, 0); }
-
 		public static void SetFloat(string key, float value) { Set(key, "f", value.ToString("R", CultureInfo.InvariantCulture)); }
 
 		public static string GetString(string key, string defaultValue) { return Get(key, "s") ?? defaultValue; }
-
-		public static string GetString(string key) { return GetString(key, ""); }
 
 		public static void SetString(string key, string value) { Set(key, "s", value ?? ""); }
 

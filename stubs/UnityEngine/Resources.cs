@@ -22,8 +22,6 @@ namespace UnityEngine
 		public TextAsset(string text) { content = text ?? ""; }
 
 		public string text { get { return content; } }
-
-		public override string ToString() { return content; }
 	}
 
 	public static class Resources
@@ -73,7 +71,7 @@ namespace UnityEngine
 			try
 			{
 				var go = new GameObject(type.Name);
-				var c = go.AddComponent(type);
+				var c = go.AttachComponent(type, false);
 				Fill(c, go, 1, 0);
 				Dress(go);
 				return go;
@@ -145,7 +143,7 @@ namespace UnityEngine
 				child.activeSelfValue = !template;
 				child.transform.parentTransform = host.transform;
 				host.transform.children.Add(child.transform);
-				var c = t == typeof(GameObject) ? null : child.AddComponent(t);
+				var c = t == typeof(GameObject) ? null : child.AttachComponent(t, false);
 				if (c != null) Fill(c, child, depth + 1, 0);
 				Dress(child);
 				return (object)c ?? child;
@@ -168,9 +166,9 @@ namespace UnityEngine
 				var label = new GameObject("Text");
 				label.transform.parentTransform = go.transform;
 				go.transform.children.Add(label.transform);
-				label.AddComponent<UI.Text>();
+				Fill(label.AttachComponent(typeof(UI.Text), false), label, MaxDepth, 0);
 			}
-			if (!go.GetComponent<UI.Graphic>()) Fill(go.AddComponent<UI.Image>(), go, MaxDepth, 0);
+			if (!go.GetComponent<UI.Graphic>()) Fill(go.AttachComponent(typeof(UI.Image), false), go, MaxDepth, 0);
 		}
 
 		internal static Object Blank(Type t, string name)
@@ -199,6 +197,7 @@ namespace UnityEngine
 				Debug.LogError("Failed to read data for the AssetBundle.");
 				return null;
 			}
+			var types = AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes).Where(t => typeof(Component).IsAssignableFrom(t) && !t.IsAbstract).ToList();
 			using (doc)
 			{
 				Engine.assetMode++;
@@ -210,9 +209,10 @@ namespace UnityEngine
 						if (obj.TryGetProperty("components", out var comps))
 							foreach (var comp in comps.EnumerateArray())
 							{
-								var type = FindType(comp.GetProperty("type").GetString());
-								if (type == null || !typeof(Component).IsAssignableFrom(type)) continue;
-								var c = go.AddComponent(type);
+								var name = comp.GetProperty("type").GetString();
+								var type = types.FirstOrDefault(t => t.FullName == name) ?? types.FirstOrDefault(t => t.Name == name);
+								if (type == null) continue;
+								var c = go.AttachComponent(type, false);
 								if (comp.TryGetProperty("values", out var values)) Json.ReadObject(values, c, 0);
 								Placeholder.Fill(c, go, 2, 0);
 							}
@@ -225,12 +225,6 @@ namespace UnityEngine
 				}
 			}
 			return bundle;
-		}
-
-		static Type FindType(string name)
-		{
-			var all = AppDomain.CurrentDomain.GetAssemblies().SelectMany(SafeTypes).ToList();
-			return all.FirstOrDefault(t => t.FullName == name) ?? all.FirstOrDefault(t => t.Name == name);
 		}
 
 		static Type[] SafeTypes(Assembly asm)

@@ -1,10 +1,9 @@
 // Stand-in for the Unity engine: Transform / RectTransform hierarchy, sibling order and 2-D layout values.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
@@ -21,8 +20,6 @@ namespace UnityEngine
 		public int childCount { get { return children.Count; } }
 
 		public Transform GetChild(int index) { return children[index]; }
-
-		public IEnumerator GetEnumerator() { return new List<Transform>(children).GetEnumerator(); }
 
 		public Vector3 localScale
 		{

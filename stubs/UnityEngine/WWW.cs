@@ -32,31 +32,36 @@ namespace UnityEngine
 		{
 			try
 			{
-				var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, address);
-				if (postData != null) request.Content = new ByteArrayContent(postData);
-				if (headers != null)
-					foreach (var h in headers)
-						if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
-						{
-							request.Content.Headers.Remove(h.Key);
-							request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
-						}
-				using (var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
+				if (address.StartsWith("file://"))
+					data = File.ReadAllBytes(new Uri(address).LocalPath);
+				else
 				{
-					var total = response.Content.Headers.ContentLength ?? 0;
-					var buffer = new MemoryStream();
-					using (var stream = await response.Content.ReadAsStreamAsync(cancel.Token))
+					var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, address);
+					if (postData != null) request.Content = new ByteArrayContent(postData);
+					if (headers != null)
+						foreach (var h in headers)
+							if (!request.Headers.TryAddWithoutValidation(h.Key, h.Value) && request.Content != null)
+							{
+								request.Content.Headers.Remove(h.Key);
+								request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
+							}
+					using (var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
 					{
-						var chunk = new byte[16384];
-						int n;
-						while ((n = await stream.ReadAsync(chunk, 0, chunk.Length, cancel.Token)) > 0)
+						var total = response.Content.Headers.ContentLength ?? 0;
+						var buffer = new MemoryStream();
+						using (var stream = await response.Content.ReadAsStreamAsync(cancel.Token))
 						{
-							buffer.Write(chunk, 0, n);
-							if (total > 0) progressValue = Math.Min(0.99f, (float)buffer.Length / total);
+							var chunk = new byte[16384];
+							int n;
+							while ((n = await stream.ReadAsync(chunk, 0, chunk.Length, cancel.Token)) > 0)
+							{
+								buffer.Write(chunk, 0, n);
+								if (total > 0) progressValue = Math.Min(0.99f, (float)buffer.Length / total);
+							}
 						}
+						data = buffer.ToArray();
+						if (!response.IsSuccessStatusCode) errorText = (int)response.StatusCode + " " + response.ReasonPhrase;
 					}
-					data = buffer.ToArray();
-					if (!response.IsSuccessStatusCode) errorText = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}
 			}
 			catch (Exception e)
