@@ -1,0 +1,94 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using TelreTro;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The game as the host starts it (Scene.Load), against the server stand-in run in-process on a free loopback port, with
+/// a fresh data folder (a new device, so a new player). Frames run until a condition holds; the game's output is kept, and
+/// an exception printed by the engine fails the test.
+/// </summary>
+public sealed class Harness : IDisposable
+{
+	static readonly GameServer.Server server = StartServer();
+	static readonly TextWriter console = System.Console.Out;
+
+	public readonly Game game;
+	public readonly StringWriter output = new StringWriter();
+	readonly string folder = Path.Combine(Path.GetTempPath(), "story-test-" + Guid.NewGuid().ToString("N"));
+
+	static GameServer.Server StartServer()
+	{
+		var started = new GameServer.Server(Path.Combine(AppContext.BaseDirectory, "data"), 0);
+		started.Start();
+		return started;
+	}
+
+	public Harness(Network.Market market = Network.Market.Bazaar)
+	{
+		Engine.Reset();
+		StoreBilling.Paying = false;
+		com.adjust.sdk.Adjust.Tracked.Clear();
+		DeviceNotifications.Scheduled.Clear();
+		System.Console.SetOut(output);
+		game = Scene.Load(server.Url, market, folder);
+	}
+
+	/// <summary>Runs frames of 1/30 s until the condition holds; fails after the given real seconds.</summary>
+	public void Run(Func<bool> until, float seconds = 20)
+	{
+		var clock = Stopwatch.StartNew();
+		while (!until())
+		{
+			if (clock.Elapsed.TotalSeconds > seconds) throw new TimeoutException("condition not reached; output:\n" + Tail());
+			Engine.Frame(1f / 30);
+			System.Threading.Thread.Sleep(1);
+		}
+	}
+
+	/// <summary>Runs frames for the given game seconds.</summary>
+	public void Wait(float seconds)
+	{
+		for (var t = 0f; t < seconds; t += 1f / 30)
+			Engine.Frame(1f / 30);
+	}
+
+	/// <summary>Starts the game and runs until the shelf screen is open.</summary>
+	public Harness ToShelf()
+	{
+		Run(() => game.CurrentState is State_Vitrine);
+		return this;
+	}
+
+	/// <summary>A typed line, as the host takes it; a line that fails fails the test.</summary>
+	public void Do(string line)
+	{
+		var answer = Commands.Run(line);
+		Assert.False(answer.StartsWith("error") || answer.StartsWith("unknown"), line + ": " + answer);
+		Engine.Frame(1f / 30);
+	}
+
+	public T Find<T>() where T : Component
+	{
+		return Engine.Roots.SelectMany(root => root.GetComponentsInChildren<T>(false)).FirstOrDefault();
+	}
+
+	string Tail()
+	{
+		var text = output.ToString();
+		return text.Substring(Math.Max(0, text.Length - 3000));
+	}
+
+	public void Dispose()
+	{
+		Engine.Reset();
+		System.Console.SetOut(console);
+		try { Directory.Delete(folder, true); } catch (IOException) { }
+		Assert.False(output.ToString().Contains("Exception:"), "the game threw:\n" + Tail());
+	}
+}
