@@ -76,7 +76,7 @@ namespace Book
 			if (info.status != Status.Published) return ChapterStatus.CoomingSoon;
 			var progress = profile.GetChapterProgress(info.id);
 			if (progress == null)
-				return (info.KeyPrice > 0 || info.GemPrice > 0) && !profile.subscription ? ChapterStatus.NotPurchased : ChapterStatus.Start;
+				return info.KeyPrice > 0 || info.GemPrice > 0 ? ChapterStatus.NotPurchased : ChapterStatus.Start;
 			if (progress.status == ChapterProgress.Status.Compeleted) return ChapterStatus.Completed;
 			return progress.dialogId == 0 ? ChapterStatus.Start : ChapterStatus.Continue;
 		}

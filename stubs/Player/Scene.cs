@@ -21,14 +21,36 @@ public static class Scene
 		prefab.tutorials.comingSoon = Resources.Load<TutorialConfig>("Tutorials/ComingSoon");
 		// Parts that the prefabs carry beside the fields their scripts name.
 		prefab.gameObject.AddComponent<Canvas>();
-		Resources.Load<State_BookView>("State_BookView").gameObject.AddComponent<MusicPlayer>();
+		var bookView = Resources.Load<State_BookView>("State_BookView");
+		bookView.gameObject.AddComponent<MusicPlayer>();
+		foreach (var dialog in new DialogChoice[] { bookView.prefabNarratorDialog, bookView.prefabLeftDialog, bookView.prefabRightDialog })
+		{
+			var theme = dialog.dialogText.gameObject.AddComponent<ThemeHandler>();
+			theme.targetText = dialog.dialogText;
+			theme.targetImage = dialog.balloon.GetComponent<UnityEngine.UI.Image>();
+			theme.imageType = dialog is DialogCharacter ? ThemeHandler.ImageType.CharacterBalloon : ThemeHandler.ImageType.NarratorBalloon;
+		}
 		Resources.Load<State_Vitrine>("State_Vitrine").nativeBanner.AddComponent<UnityEngine.UI.Button>();
+		Resources.Load<State_Vitrine>("State_Vitrine").specialOffer.AddComponent<VitrinSpecialOffer>();
 		Resources.Load<Popup_SpecialOffer>("Popup_SpecialOffer").tutorialDialog.gameObject.AddComponent<SimpleAnimation>();
 		foreach (var item in Resources.Load<Popup_DailyReward>("Popup_DailyReward").GetComponentsInChildren<DailyRewardItem>(true))
 			item.claimButton.gameObject.AddComponent<Animation>();
+		Resources.Load<Popup_DailyReward>("Popup_DailyReward").baseItem.gameObject.SetActive(false);
+		InTag(Resources.Load<Popup_SelectCharacter>("Popup_SelectCharacter").prefab.priceLabel);
+		InTag(Resources.Load<Popup_EditCharacter>("Popup_EditCharacter").priceLabel);
+		InTag(Resources.Load<Popup_EditCharacter>("Popup_EditCharacter").playerGemsLabel);
 		Object.Instantiate(Resources.Load<AnalyticsManager>("AnalyticsManager")).name = "AnalyticsManager";
 		game = Object.Instantiate(prefab);
 		game.name = "Game";
 		return game;
+	}
+
+	/// <summary>A price label sits in a tag of its own, which the code hides for a free item.</summary>
+	static void InTag(Component label)
+	{
+		var tag = Resources.Load<RectTransform>(label.transform.parent.name + "/" + label.name + "Tag");
+		tag.name = label.name + "Tag";
+		tag.SetParent(label.transform.parent, false);
+		label.transform.SetParent(tag, false);
 	}
 }
