@@ -19,7 +19,7 @@ public sealed class Harness : IDisposable
 	static readonly TextWriter console = System.Console.Out;
 
 	public readonly Game game;
-	public readonly StringWriter output = new StringWriter();
+	readonly StringWriter output = new StringWriter();
 	readonly string folder = Path.Combine(Path.GetTempPath(), "story-test-" + Guid.NewGuid().ToString("N"));
 
 	static GameServer.Server StartServer()
@@ -32,6 +32,7 @@ public sealed class Harness : IDisposable
 	public Harness(Network.Market market = Network.Market.Bazaar)
 	{
 		Engine.Reset();
+		AnalyticsManager.data.Clear();
 		StoreBilling.Paying = false;
 		com.adjust.sdk.Adjust.Tracked.Clear();
 		DeviceNotifications.Scheduled.Clear();
@@ -78,17 +79,24 @@ public sealed class Harness : IDisposable
 		return Engine.Roots.SelectMany(root => root.GetComponentsInChildren<T>(false)).FirstOrDefault();
 	}
 
+	/// <summary>What the game and the in-process server printed (the server's thread prints through Console.Out's lock).</summary>
+	public string Log()
+	{
+		lock (System.Console.Out) return output.ToString();
+	}
+
 	string Tail()
 	{
-		var text = output.ToString();
+		var text = Log();
 		return text.Substring(Math.Max(0, text.Length - 3000));
 	}
 
 	public void Dispose()
 	{
 		Engine.Reset();
+		var log = Log();
 		System.Console.SetOut(console);
 		try { Directory.Delete(folder, true); } catch (IOException) { }
-		Assert.False(output.ToString().Contains("Exception:"), "the game threw:\n" + Tail());
+		Assert.False(log.Contains("Exception:"), "the game threw:\n" + Tail());
 	}
 }

@@ -114,7 +114,7 @@ public class PlayTests
 			h.Run(() => h.game.CurrentPopup == null);
 			BookManager.profile.Gems = 4;
 			h.Do("tap ChoiceItem#2.OnSelect");
-			Assert.Contains("screen Popup_LowCurrency", h.output.ToString());
+			Assert.Contains("screen Popup_LowCurrency", h.Log());
 			h.game.ClosePopup(true);
 			h.Run(() => h.game.CurrentPopup == null);
 			Assert.Equal(10, progress.dialogId);

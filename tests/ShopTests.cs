@@ -11,7 +11,7 @@ public class ShopTests
 {
 	static bool Sent(Harness h, string aevent)
 	{
-		return h.output.ToString().Contains("Adjust sent: " + aevent + " ");
+		return h.Log().Contains("Adjust sent: " + aevent + " ");
 	}
 
 	static ProfileData ServerProfile(Harness h)
@@ -56,7 +56,7 @@ public class ShopTests
 		{
 			TapGemPack(h);
 			h.Run(() => Sent(h, "purchase_failed"));
-			Assert.Contains("[Store] buy Bazaar Consumable gem_200: not paid", h.output.ToString());
+			Assert.Contains("[Store] buy Bazaar Consumable gem_200: not paid", h.Log());
 			Assert.IsType<Popup_Shop>(h.game.CurrentPopup);
 			Assert.Equal(20, ServerProfile(h).Gems);
 		}
@@ -76,7 +76,7 @@ public class ShopTests
 			Assert.Equal(240, BookManager.profile.Gems);
 			Assert.Equal(240, ServerProfile(h).Gems);
 			Assert.True(Sent(h, "purchase_success"));
-			Assert.Contains("[Store] consume Bazaar", h.output.ToString());
+			Assert.Contains("[Store] consume Bazaar", h.Log());
 		}
 	}
 
@@ -127,7 +127,7 @@ public class ShopTests
 			h.game.OpenPopup<Popup_CharKhone>();
 			h.Wait(0.1f);
 			h.Do("tap Popup_CharKhone.OnSubscribe");
-			h.Run(() => h.output.ToString().Contains("sub_monthly: not paid"));
+			h.Run(() => h.Log().Contains("sub_monthly: not paid"));
 			h.Wait(2);
 			Assert.IsType<Popup_CharKhone>(h.game.CurrentPopup);
 
@@ -148,8 +148,8 @@ public class ShopTests
 			h.Do("type State_Login.inputPhone 989121234567");
 			h.Do("tap State_Login.OnSendPhone");
 			var sms = new Regex(@"HamrahVas SMS to 989121234567: code (\d+)");
-			h.Run(() => sms.IsMatch(h.output.ToString()));
-			h.Do("type State_Login.inputCode " + sms.Match(h.output.ToString()).Groups[1].Value);
+			h.Run(() => sms.IsMatch(h.Log()));
+			h.Do("type State_Login.inputCode " + sms.Match(h.Log()).Groups[1].Value);
 			h.Do("tap State_Login.OnSendCode");
 			h.Run(() => !(h.game.CurrentPopup is State_Login));
 			Assert.True(h.game.profile.subscription);
@@ -377,7 +377,7 @@ public class ShopRuleTests
 			h.Do("back");
 			h.Wait(1);
 			Assert.IsType<Popup_Shop>(h.game.CurrentPopup);
-			Assert.DoesNotContain("[Store] buy", h.output.ToString());
+			Assert.DoesNotContain("[Store] buy", h.Log());
 		}
 	}
 }

@@ -105,7 +105,7 @@ public class SocialTests
 			h.Do("tap Popup_ConfirmBox.OnConfirm true");
 			h.Run(() => Shows(LocalizationService.Get(111055)));
 			h.Do("tap Popup_ConfirmBox.OnConfirm true");
-			Assert.Contains("[RateUs]  " + h.game.config.rateUsLink, h.output.ToString());
+			Assert.Contains("[RateUs]  " + h.game.config.rateUsLink, h.Log());
 			Assert.True(LocalSettings.CanRateUs);
 			Assert.True(h.game.CurrentPopup is Popup_VitrineInfo);
 			Assert.Equal(5, ServerProfile(h).GetChapterProgress(101).rate);
@@ -146,7 +146,7 @@ public class SocialTests
 			Assert.True(Shows(LocalizationService.Get(111071)));
 			Assert.True(Shows(h.game.profile.invitationCode));
 			h.Do("tap Popup_Profile.OnInvite");
-			Assert.Contains(h.game.profile.invitationCode, h.output.ToString().Split("[Share]").Last());
+			Assert.Contains(h.game.profile.invitationCode, h.Log().Split("[Share]").Last());
 			foreach (var line in new[] { "tap Popup_Profile.OnInstagram", "tap Popup_Profile.OnTelegram" })
 			{
 				h.Do(line);
@@ -182,7 +182,7 @@ public class SocialTests
 			Assert.False(LocalSettings.MusicStatus);
 			Assert.True(settings.musicToggleOff.gameObject.activeSelf && !settings.musicToggleOn.gameObject.activeSelf);
 			h.Do("tap Popup_VitrineSettings.OnMoreGames");
-			Assert.Contains("OpenURL " + h.game.config.norbevexMoreGamesLink, h.output.ToString());
+			Assert.Contains("OpenURL " + h.game.config.norbevexMoreGamesLink, h.Log());
 			h.Do("tap Popup_VitrineSettings.OnHelp");
 			Assert.True(Shows(LocalizationService.Get(111190)));
 			h.Do("back");
@@ -205,7 +205,7 @@ public class SocialTests
 			Assert.False(LocalSettings.MusicStatus);
 			Assert.True(h.Find<Popup_StorySettings>().musicToggleOff.gameObject.activeSelf);
 			h.Do("tap Popup_StorySettings.OnShare");
-			Assert.Contains("[Share]", h.output.ToString());
+			Assert.Contains("[Share]", h.Log());
 			Assert.Null(h.game.CurrentPopup);
 			h.Do("tap State_BookView.OnStorySettings");
 			h.Do("tap Popup_StorySettings.BackToMain");
@@ -254,8 +254,8 @@ public class SocialTests
 			Assert.False(shelf.nativeBanner.activeSelf);
 			h.Do("tap Popup_NativeBanner.button");
 			Assert.Null(h.game.CurrentPopup);
-			Assert.Contains("[Tapsell] native banner shown: Sample ad", h.output.ToString());
-			Assert.Contains("[Tapsell] native banner clicked: Sample ad", h.output.ToString());
+			Assert.Contains("[Tapsell] native banner shown: Sample ad", h.Log());
+			Assert.Contains("[Tapsell] native banner clicked: Sample ad", h.Log());
 		}
 	}
 }
@@ -322,7 +322,7 @@ public class SocialRuleTests
 				}
 				Assert.True(h.game.CurrentPopup is Popup_VitrineInfo);
 			}
-			Assert.DoesNotContain("[RateUs]", h.output.ToString());
+			Assert.DoesNotContain("[RateUs]", h.Log());
 			Assert.Equal("second words", SocialTests.OwnComment(h, 101).comment);
 			bool? answer = null;
 			h.game.CheckAndRateUs(yes => answer = yes);

@@ -14,7 +14,9 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient();
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		readonly string address;
-		volatile bool done;
+		// As in Unity, a download is seen done only from the frame after the one that started it.
+		readonly int startFrame = Engine.frameCount;
+		volatile bool finished;
 		volatile float progressValue;
 		byte[] data;
 		string errorText;
@@ -70,8 +72,10 @@ namespace UnityEngine
 				errorText = e is OperationCanceledException ? "Aborted" : "Cannot connect to destination host";
 			}
 			progressValue = 1;
-			done = true;
+			finished = true;
 		}
+
+		bool done { get { return finished && Engine.frameCount > startFrame; } }
 
 		public override bool keepWaiting { get { return !done; } }
 
