@@ -66,6 +66,22 @@ public sealed class Harness : IDisposable
 		return this;
 	}
 
+	/// <summary>The shelf of a new player once the start-up popups (intro, daily reward, nickname prompt) are dismissed.</summary>
+	public Harness ToClearShelf()
+	{
+		ToShelf();
+		Run(() => game.CurrentPopup is Popup_Tutorial);
+		Do("tap Popup_Tutorial.Exit");
+		Run(() => game.CurrentPopup is Popup_DailyReward);
+		Do("tap Popup_DailyReward.OnCloseButton");
+		Run(() => game.CurrentPopup is Popup_ConfirmBox);
+		Do("back");
+		Run(() => game.CurrentPopup is Popup_Profile);
+		Do("back");
+		Run(() => game.CurrentPopup == null);
+		return this;
+	}
+
 	/// <summary>A typed line, as the host takes it; a line that fails fails the test.</summary>
 	public void Do(string line)
 	{

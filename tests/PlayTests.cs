@@ -11,16 +11,7 @@ public class PlayTests
 	/// <summary>Clears the start-up popups, opens book 1 and starts its free chapter 101.</summary>
 	static ChapterProgress ToChapter(Harness h)
 	{
-		h.ToShelf();
-		h.Run(() => h.game.CurrentPopup is Popup_Tutorial);
-		h.Do("tap Popup_Tutorial.Exit");
-		h.Run(() => h.game.CurrentPopup is Popup_DailyReward);
-		h.Do("tap Popup_DailyReward.OnCloseButton");
-		h.Run(() => h.game.CurrentPopup is Popup_ConfirmBox);
-		h.Do("tap Popup_ConfirmBox.OnConfirm false");
-		h.Run(() => h.game.CurrentPopup is Popup_Profile);
-		h.Do("back");
-		h.Run(() => h.game.CurrentPopup == null);
+		h.ToClearShelf();
 		VitrineItem.all.First(x => x.data.id == 1).OnClick();
 		h.Run(() => h.game.CurrentPopup is Popup_VitrineInfo);
 		h.Do("tap Popup_VitrineInfo.OnStartStory");

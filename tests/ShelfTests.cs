@@ -7,22 +7,6 @@ using Xunit;
 
 public class ShelfTests
 {
-	/// <summary>The shelf of a new player once the start-up popups are dismissed.</summary>
-	internal static Harness Shelf()
-	{
-		var h = new Harness().ToShelf();
-		h.Run(() => h.game.CurrentPopup is Popup_Tutorial);
-		h.Do("tap Popup_Tutorial.Exit");
-		h.Run(() => h.game.CurrentPopup is Popup_DailyReward);
-		h.Do("tap Popup_DailyReward.OnCloseButton");
-		h.Run(() => h.game.CurrentPopup is Popup_ConfirmBox);
-		h.Do("back");
-		h.Run(() => h.game.CurrentPopup is Popup_Profile);
-		h.Do("back");
-		h.Run(() => h.game.CurrentPopup == null);
-		return h;
-	}
-
 	static VitrineItem Item(Harness h, int shelf, int bookId)
 	{
 		return h.Find<State_Vitrine>().content.GetComponentsInChildren<VitrineShelf>()[shelf].content.GetComponentsInChildren<VitrineItem>().First(x => x.data.id == bookId);
@@ -66,7 +50,7 @@ public class ShelfTests
 	[Fact]
 	public void ShelfShowsBannerShelvesBadgesBalancesDragsButtonsAndAsksBeforeQuitting()
 	{
-		using (var h = Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			var vitrine = h.Find<State_Vitrine>();
 			var shelves = vitrine.content.GetComponentsInChildren<VitrineShelf>();
@@ -127,7 +111,7 @@ public class ShelfTests
 	[Fact]
 	public void BookDetailsShowTheChapterRatingStatsCoverAndStepBetweenChapters()
 	{
-		using (var h = Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			var info = Details(h, 1, 101);
 			Assert.Equal("باغ انار", Text(info.title));
@@ -165,7 +149,7 @@ public class ShelfTests
 	[Fact]
 	public void BuyingAChapterTakesItsPriceAndOpensItAndAShortfallOpensTheLowCurrencyPopup()
 	{
-		using (var h = Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			Details(h, 2, 201);
 			h.Do("tap Popup_VitrineInfo.OnStartStory");
@@ -187,7 +171,7 @@ public class ShelfTests
 	[Fact]
 	public void LeavingAChapterSavesItsProgressAndShowsTheCancelTip()
 	{
-		using (var h = Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			Read(h, 1, 101, 6);
 			h.Wait(2);
@@ -206,7 +190,7 @@ public class ShelfTests
 	[Fact]
 	public void FinishingAChapterSavesItCompletedAsksForARateAndOffersTheReward()
 	{
-		using (var h = Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			Read(h, 1, 101, 14);
 			h.Run(() => h.Find<ChoiceItem>() != null);
@@ -229,7 +213,7 @@ public class ShelfTests
 	[Fact]
 	public void ResettingProgressClearsItOnTheServerAndInTheDetails()
 	{
-		using (var h = Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			Read(h, 1, 101, 6);
 			h.Do("back");
@@ -315,7 +299,7 @@ public class ShelfRuleTests
 	[Fact]
 	public void StatesAndPopupsStackAndEscapeClosesTheTopPopupFirst()
 	{
-		using (var h = ShelfTests.Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			var backs = new List<GameState>();
 			h.game.OnBackButton += backs.Add;

@@ -22,23 +22,6 @@ public class ShopTests
 		return profile;
 	}
 
-	/// <summary>The shelf with the start-up popups answered (intro, daily reward, nickname).</summary>
-	internal static Harness Shelf()
-	{
-		var h = new Harness().ToShelf();
-		h.Run(() => h.game.CurrentPopup is Popup_Tutorial);
-		h.Do("tap Popup_Tutorial.Exit");
-		h.Run(() => h.game.CurrentPopup is Popup_DailyReward);
-		h.Do("tap Popup_DailyReward.OnCloseButton");
-		h.Run(() => h.game.CurrentPopup is Popup_ConfirmBox);
-		h.Do("tap Popup_ConfirmBox.OnConfirm true");
-		h.Run(() => h.game.CurrentPopup is Popup_Profile);
-		h.Do("type Popup_Profile.userName tester");
-		h.Do("back");
-		h.Run(() => h.game.CurrentPopup == null);
-		return h;
-	}
-
 	/// <summary>Opens the shop and taps its big gem pack (the shop lists the packs biggest first).</summary>
 	static void TapGemPack(Harness h)
 	{
@@ -52,7 +35,7 @@ public class ShopTests
 	[Fact]
 	public void ShopPurchaseOnTheUnpaidStoreFailsAndGrantsNothing()
 	{
-		using (var h = Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			TapGemPack(h);
 			h.Run(() => Sent(h, "purchase_failed"));
@@ -65,7 +48,7 @@ public class ShopTests
 	[Fact]
 	public void ShopPurchasePaidIsConfirmedByTheServerAndCounted()
 	{
-		using (var h = Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			StoreBilling.Paying = true;
 			TapGemPack(h);
@@ -97,7 +80,7 @@ public class ShopTests
 	[Fact]
 	public void ShopSubscribesThenUnsubscribes()
 	{
-		using (var h = Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			StoreBilling.Paying = true;
 			h.Do("tap State_Vitrine.OnGemLabelClick");
@@ -122,7 +105,7 @@ public class ShopTests
 	[Fact]
 	public void CharKhonePopupSubscribesOnlyWhenTheStorePays()
 	{
-		using (var h = Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			h.game.OpenPopup<Popup_CharKhone>();
 			h.Wait(0.1f);
@@ -167,7 +150,7 @@ public class ShopTests
 	[Fact]
 	public void MainMenuOfferCountsDownAndSellsItsPack()
 	{
-		using (var h = Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			var card = h.Find<VitrinSpecialOffer>();
 			h.Run(() => Regex.IsMatch(card.timerLabel.target.text, @"^23:[0-5]\d:[0-5]\d$"));
@@ -189,7 +172,7 @@ public class ShopTests
 	[Fact]
 	public void LowCurrencyOnAChapterOffersThePackThenTheShop()
 	{
-		using (var h = Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			var items = Engine.Roots.SelectMany(r => r.GetComponentsInChildren<VitrineItem>(false)).ToList();
 			h.Do("tap VitrineItem#" + (items.FindIndex(x => x.data.id == 2) + 1) + ".OnClick");
@@ -310,7 +293,7 @@ public class ShopRuleTests
 			(0, 20, false, 35, "shop 0"), (0, 61, false, 0, "shop 0"), (11, 0, false, 0, "shop 1"),
 			(0, 61, true, 0, "gem_200"), (0, 20, true, 35, "gem_50"), (11, 0, true, 0, "key_20"), (23, 0, true, 0, "shop 1")
 		};
-		using (var h = ShopTests.Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			foreach (var c in cases)
 			{
@@ -328,7 +311,7 @@ public class ShopRuleTests
 	[Fact]
 	public void MainOfferOutsideItsDiscountWindowGivesWayToTheSubscription()
 	{
-		using (var h = ShopTests.Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			var card = h.Find<VitrinSpecialOffer>();
 			var offer = h.game.shopModel.SpecialOfferInMainMenu;
@@ -353,7 +336,7 @@ public class ShopRuleTests
 	[Fact]
 	public void PurchaseChoiceAnswersNullOnBackAndEachCallerBacksOut()
 	{
-		using (var h = ShopTests.Shelf())
+		using (var h = new Harness().ToClearShelf())
 		{
 			var answers = new List<PurchaseProviderData>();
 			var choice = h.game.OpenPopup<Popup_Purchase>().Setup(11, answers.Add);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -240,6 +241,9 @@ public static class DebugEx
 	{
 		if (obj == null || depth < 1 || obj is string || obj.GetType().IsPrimitive || obj is Enum)
 			return obj == null ? "null" : obj.ToString();
+
+		if (obj is IDictionary dictionary)
+			return "{" + string.Join(", ", dictionary.Keys.Cast<object>().Select(x => x + "=" + GetStringDebug(dictionary[x], members, depth - 1))) + "}";
 
 		var type = obj.GetType();
 		var flags = BindingFlags.Public | BindingFlags.Instance;
