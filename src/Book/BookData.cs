@@ -22,22 +22,23 @@ namespace Book
 
 		public ChapterInfo NextChapterInfo(int chapterId)
 		{
-			var current = chapters.Find(x => x.id == chapterId);
-			ChapterInfo next = null;
-			if (current == null) return null;
-			foreach (var c in chapters)
-				if (c.number > current.number && (next == null || c.number < next.number)) next = c;
-			return next;
+			return Nearest(chapterId, 1);
 		}
 
 		public ChapterInfo PreviousChapterInfo(int chapterId)
 		{
+			return Nearest(chapterId, -1);
+		}
+
+		// The chapter nearest in number after (direction 1) or before (-1) the given one.
+		private ChapterInfo Nearest(int chapterId, int direction)
+		{
 			var current = chapters.Find(x => x.id == chapterId);
-			ChapterInfo prev = null;
-			if (current == null) return null;
-			foreach (var c in chapters)
-				if (c.number < current.number && (prev == null || c.number > prev.number)) prev = c;
-			return prev;
+			ChapterInfo found = null;
+			if (current != null)
+				foreach (var c in chapters)
+					if ((c.number - current.number) * direction > 0 && (found == null || (found.number - c.number) * direction > 0)) found = c;
+			return found;
 		}
 	}
 

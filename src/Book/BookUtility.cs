@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
+using System.Linq;
 using Book;
 using TelreTro;
 using UnityEngine;
@@ -81,13 +81,8 @@ public static class BookUtility
 	public static int GetChoiceRequirementValue(ChoicesData choice)
 	{
 		if (choice.RequiredGem > 0) return choice.RequiredGem;
-		switch (RequiredParameter(choice))
-		{
-			case 0: return choice.RequiredParam0;
-			case 1: return choice.RequiredParam1;
-			case 2: return choice.RequiredParam2;
-		}
-		return 0;
+		int index = RequiredParameter(choice);
+		return index < 0 ? 0 : choice.requires[index];
 	}
 
 	// The first parameter the choice requires, -1 for none.
@@ -102,13 +97,7 @@ public static class BookUtility
 	public static string GetCurrentChapterParameterReport(BookData book, ChapterProgress progress)
 	{
 		var values = new[] { progress.param1, progress.param2, progress.param3 };
-		var report = new StringBuilder();
-		for (int i = 0; i < book.parameters.Count && i < values.Length; i++)
-		{
-			if (i > 0) report.Append('\n');
-			report.Append(book.parameters[i].name).Append(": ").Append(values[i]);
-		}
-		return report.ToString();
+		return string.Join("\n", book.parameters.Take(values.Length).Select((x, i) => x.name + ": " + values[i]));
 	}
 
 	public static void SetAssetBackgroundEffect(Image image, BackgroundData data, Material[] effects)

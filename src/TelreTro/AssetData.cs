@@ -36,7 +36,7 @@ namespace TelreTro
 /// <summary>
 /// A prefab of an asset bundle: its id, type (AssetTypes) and preview picture.
 /// </summary>
-public class AssetItem : MonoBehaviour
+public class AssetItem : Base
 {
 	public int id;
 	public string type = string.Empty;
@@ -49,6 +49,4 @@ public class AssetItem : MonoBehaviour
 public class CharacterItem : AssetItem
 {
 	public Transform joint;
-
-	public RectTransform rectTransform { get { return transform as RectTransform; } }
 }

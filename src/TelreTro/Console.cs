@@ -31,7 +31,7 @@ namespace TelreTro.Console
 		/// <summary>
 		/// Whether the in-game console is shown.
 		/// </summary>
-		public static bool Enabled { get; set; }
+		public static bool Enabled;
 	}
 
 	/// <summary>

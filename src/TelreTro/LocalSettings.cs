@@ -10,26 +10,27 @@ public static class LocalSettings
 	public static bool CanDisplayAdvisor { get { return GetBool("CanDisplayAdvisor", true); } set { SetBool("CanDisplayAdvisor", value); } }
 	public static bool MusicStatus { get { return GetBool("MusicStatus", true); } set { SetBool("MusicStatus", value); } }
 
-	public static int Logins
-	{
-		get { return PlayerPrefsEx.GetInt("LocalSettings.Logins", 0); }
-		set { PlayerPrefsEx.SetInt("LocalSettings.Logins", value); }
-	}
-
-	public static int LatestNewsId
-	{
-		get { return PlayerPrefsEx.GetInt("LocalSettings.LatestNewsId", 0); }
-		set { PlayerPrefsEx.SetInt("LocalSettings.LatestNewsId", value); }
-	}
+	public static int Logins { get { return GetInt("Logins", 0); } set { SetInt("Logins", value); } }
+	public static int LatestNewsId { get { return GetInt("LatestNewsId", 0); } set { SetInt("LatestNewsId", value); } }
 
 	private static bool GetBool(string key, bool defaultValue)
 	{
-		return PlayerPrefsEx.GetInt("LocalSettings." + key, defaultValue ? 1 : 0) == 1;
+		return GetInt(key, defaultValue ? 1 : 0) == 1;
 	}
 
 	private static void SetBool(string key, bool value)
 	{
-		PlayerPrefsEx.SetInt("LocalSettings." + key, value ? 1 : 0);
+		SetInt(key, value ? 1 : 0);
+	}
+
+	private static int GetInt(string key, int defaultValue)
+	{
+		return PlayerPrefsEx.GetInt("LocalSettings." + key, defaultValue);
+	}
+
+	private static void SetInt(string key, int value)
+	{
+		PlayerPrefsEx.SetInt("LocalSettings." + key, value);
 	}
 }
 

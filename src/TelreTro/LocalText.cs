@@ -6,14 +6,13 @@ namespace TelreTro
 	/// <summary>
 	/// A Text with a localized format: the string of its id, else the Text's own text.
 	/// </summary>
-	public class LocalText : MonoBehaviour
+	public class LocalText : Base
 	{
 		public int id;
 
 		private string format;
 
 		public Text target { get { return GetComponent<Text>() ?? gameObject.AddComponent<Text>(); } }
-		public RectTransform rectTransform { get { return transform as RectTransform; } }
 		public RectTransform parentRectTransform { get { return transform.parent as RectTransform; } }
 
 		public void SetText(string text)

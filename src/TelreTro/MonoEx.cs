@@ -16,7 +16,6 @@ using UnityEngine.UI;
 /// </summary>
 public static class MonoEx
 {
-	#region Strings
 	public static bool IsNullOrEmpty(this string s)
 	{
 		return string.IsNullOrEmpty(s);
@@ -94,9 +93,7 @@ public static class MonoEx
 		var calendar = new PersianCalendar();
 		return string.Format("{0}/{1:00}/{2:00} {3:HH:mm}", calendar.GetYear(date), calendar.GetMonth(date), calendar.GetDayOfMonth(date), date);
 	}
-	#endregion
 
-	#region Values and lists
 	public static int ToInt(this float f)
 	{
 		return (int)Math.Round(f);
@@ -129,9 +126,7 @@ public static class MonoEx
 	{
 		return state as T;
 	}
-	#endregion
 
-	#region Objects
 	/// <summary>
 	/// Instantiates the prefab under the parent and activates the copy.
 	/// </summary>
@@ -165,9 +160,7 @@ public static class MonoEx
 	{
 		return go;
 	}
-	#endregion
 
-	#region UI
 	public static RectTransform AsRectTransform(this Transform t)
 	{
 		return t as RectTransform;
@@ -219,7 +212,6 @@ public static class MonoEx
 	{
 		label.SetText(text, tashkeel, persianDigits);
 	}
-	#endregion
 }
 
 public static class ButtonEx

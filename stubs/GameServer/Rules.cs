@@ -234,12 +234,10 @@ namespace GameServer
 				["roles"] = p.roles,
 				["invitationCode"] = p.invitationCode,
 				["invitationCodeUsed"] = p.invitationCodeUsed,
-				["currentTime"] = Now,
 				["connectToInstagram"] = p.instagram,
 				["connectToTelegram"] = p.telegram,
 				["wallet"] = Node(p.wallet),
 				["levelInfo"] = Node(new[] { p.xp, 1 + p.xp / Int(game["settings"], "xpPerLevel") }),
-				["dailyLoginRewardId"] = p.daysClaimed % game["dailyRewards"].AsArray().Count + 1,
 				["dailyLoginRewardReady"] = DailyReady(p),
 				["chapterProgress"] = Node(p.progress),
 				["shopItems"] = shop.DeepClone(),
@@ -284,7 +282,7 @@ namespace GameServer
 			p.daysClaimed++;
 			p.lastClaim = Today;
 			var reward = Ints(days.First(x => Int(x, "id") == id), "reward");
-			return Ok(new JsonObject { ["sequenceId"] = id, ["walletTransaction"] = Pay(p, reward) });
+			return Ok(new JsonObject { ["walletTransaction"] = Pay(p, reward) });
 		}
 
 		private static bool DailyReady(Player p)
@@ -340,9 +338,8 @@ namespace GameServer
 			if (p.Find(id) != null) return new Reply("item_already_exist_exception");
 			var price = p.subscription ? new int[2] : Ints(chapter, "price");
 			if (p.wallet[0] < price[0] || p.wallet[1] < price[1]) return new Reply("insufficient_resources_exception");
-			var progress = new Progress { chapterId = id };
-			p.progress.Add(progress);
-			return Ok(new JsonObject { ["chapterInfo"] = Node(progress), ["walletTransaction"] = Pay(p, new[] { -price[0], -price[1] }) });
+			p.progress.Add(new Progress { chapterId = id });
+			return Ok(new JsonObject { ["walletTransaction"] = Pay(p, new[] { -price[0], -price[1] }) });
 		}
 
 		// The script data/chapters/<id>.json, else the first script there; bought chapters only (authors and editors read any).
@@ -350,7 +347,7 @@ namespace GameServer
 		{
 			if (Chapter(id) == null) return new Reply("non_purchasable");
 			if (p.Find(id) == null && p.roles == 1) return new Reply("not_purchased");
-			return Ok(new JsonObject { ["id"] = id, ["data"] = scripts.TryGetValue(id, out var script) ? script : scripts.Values.First() });
+			return Ok(new JsonObject { ["data"] = scripts.TryGetValue(id, out var script) ? script : scripts.Values.First() });
 		}
 
 		// The first completion pays chapterReward and xpPerChapter; the rate stays the one player-chapter/rate stored.
@@ -369,7 +366,7 @@ namespace GameServer
 				reward = Ints(game["settings"], "chapterReward");
 				p.xp += Int(game["settings"], "xpPerChapter");
 			}
-			return Ok(new JsonObject { ["chapterInfo"] = Node(sent), ["walletTransaction"] = Pay(p, reward) });
+			return Ok(new JsonObject { ["walletTransaction"] = Pay(p, reward) });
 		}
 
 		private Reply ResetProgress(Player p, int id)
@@ -456,7 +453,7 @@ namespace GameServer
 			if (item == null || token.Length == 0) return new Reply("invalid_purchase");
 			if (Int(item, "purchaseType") != Purchase) return new Reply("non_purchasable");
 			if (Expired(item)) return new Reply("expired_shop_item");
-			return Ok(new JsonObject { ["duplicated"] = false, ["walletTransaction"] = Pay(p, Pack(item)) });
+			return Ok(new JsonObject { ["walletTransaction"] = Pay(p, Pack(item)) });
 		}
 
 		private Reply Subscribe(Player p, JsonNode item, JsonObject post)
@@ -495,7 +492,7 @@ namespace GameServer
 			p.vasItem = Long(item, "id");
 			p.vasCode = Random.Shared.Next(10000, 100000).ToString();
 			Console.WriteLine("[Server] HamrahVas SMS to " + number + ": code " + p.vasCode);
-			return Ok(new JsonObject { ["duplicated"] = false, ["walletTransaction"] = Pay(p, new int[2]) });
+			return Ok(new JsonObject { ["walletTransaction"] = Pay(p, new int[2]) });
 		}
 
 		private Reply VerifyVas(Player p, string code)
@@ -504,7 +501,7 @@ namespace GameServer
 			var item = shop.First(x => Long(x, "id") == p.vasItem);
 			p.vasCode = null;
 			SetSubscription(p, Str(item, "sku"), HamrahVasProvider, "hv." + p.phone);
-			return Ok(new JsonObject { ["duplicated"] = false, ["walletTransaction"] = Pay(p, Pack(item)) });
+			return Ok(new JsonObject { ["walletTransaction"] = Pay(p, Pack(item)) });
 		}
 
 		private static int[] Pack(JsonNode item)

@@ -45,25 +45,12 @@ namespace GameServer
 			new Thread(Serve) { IsBackground = true }.Start();
 		}
 
-		public void Stop()
-		{
-			listener.Close();
-		}
-
 		// One request at a time, so the rules need no locks.
 		private void Serve()
 		{
 			while (true)
 			{
-				HttpListenerContext context;
-				try
-				{
-					context = listener.GetContext();
-				}
-				catch (Exception)
-				{
-					return;
-				}
+				var context = listener.GetContext();
 				try
 				{
 					Answer(context);
@@ -129,10 +116,10 @@ namespace GameServer
 
 	public static class Program
 	{
-		// dotnet run --project stubs/GameServer -- [--port N] [--data DIR]   (port also from GAMESERVER_PORT; default 5080)
+		// dotnet run --project stubs/GameServer -- [--port N] [--data DIR]   (default port 5080)
 		public static void Main(string[] args)
 		{
-			int port = int.TryParse(Environment.GetEnvironmentVariable("GAMESERVER_PORT"), out var p) ? p : 5080;
+			int port = 5080;
 			string data = Path.Combine(AppContext.BaseDirectory, "data");
 			for (int i = 0; i + 1 < args.Length; i++)
 			{

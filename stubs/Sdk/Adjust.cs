@@ -34,8 +34,6 @@ namespace com.adjust.sdk
 	{
 		public string appToken;
 		public AdjustEnvironment environment;
-		public AdjustLogLevel logLevel;
-		public bool eventBufferingEnabled, sendInBackground, launchDeferredDeeplink;
 
 		public AdjustConfig(string appToken, AdjustEnvironment environment)
 		{
@@ -45,41 +43,33 @@ namespace com.adjust.sdk
 
 		public void setLogLevel(AdjustLogLevel logLevel)
 		{
-			this.logLevel = logLevel;
 		}
 
 		public void setEventBufferingEnabled(bool enabled)
 		{
-			eventBufferingEnabled = enabled;
 		}
 
 		public void setSendInBackground(bool enabled)
 		{
-			sendInBackground = enabled;
 		}
 
 		public void setLaunchDeferredDeeplink(bool launch)
 		{
-			launchDeferredDeeplink = launch;
 		}
 	}
 
 	public static class Adjust
 	{
-		public static AdjustConfig Config;
-		public static bool Enabled;
 		// Every event tracked so far, oldest first (tests read and clear it).
 		public static readonly List<AdjustEvent> Tracked = new List<AdjustEvent>();
 
 		public static void start(AdjustConfig config)
 		{
-			Config = config;
 			Console.WriteLine("[Adjust] start " + config.appToken + " (" + config.environment + ")");
 		}
 
 		public static void setEnabled(bool enabled)
 		{
-			Enabled = enabled;
 			Console.WriteLine("[Adjust] enabled " + enabled);
 		}
 

@@ -16,19 +16,13 @@ public static class StoreBilling
 	public static void Query(PurchaseProvider store, string sku, Action<bool, string> onResult)
 	{
 		Console.WriteLine("[Store] query " + store + " " + sku + ": " + (Paying ? "subscribed" : "not subscribed"));
-		if (Paying)
-			onResult(true, store + "." + sku);
-		else
-			onResult(false, "");
+		onResult(Paying, Paying ? store + "." + sku : "");
 	}
 
 	public static void Buy(PurchaseProvider store, PurchaseType type, string sku, Action<bool, string> onResult)
 	{
 		Console.WriteLine("[Store] buy " + store + " " + type + " " + sku + ": " + (Paying ? "paid" : "not paid"));
-		if (Paying)
-			onResult(true, store + "." + sku + "." + ++lastToken);
-		else
-			onResult(false, "Payment was not completed.");
+		onResult(Paying, Paying ? store + "." + sku + "." + ++lastToken : "Payment was not completed.");
 	}
 
 	public static void Consume(PurchaseProvider store)
