@@ -1,28 +1,21 @@
 // Stand-in for the Unity engine: blank art assets (textures, sprites, fonts, clips) and the plain components that play them.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Texture : Object
-	{
-		[SerializeField] internal int m_Width = 2;
-		[SerializeField] internal int m_Height = 2;
-
-		public int width { get { return m_Width; } }
-
-		public int height { get { return m_Height; } }
-	}
-
-	public sealed class Texture2D : Texture
+	public sealed class Texture2D : Object
 	{
 		public Texture2D(int width, int height)
 		{
-			m_Width = width;
-			m_Height = height;
+			this.width = width;
+			this.height = height;
 		}
 
-		Texture2D() { }
+		Texture2D() : this(2, 2) { }
+
+		public int width { get; }
+
+		public int height { get; }
 	}
 
 	public sealed class Sprite : Object
@@ -30,7 +23,7 @@ namespace UnityEngine
 		Sprite() { }
 
 		// Nothing is drawn, so the sprite keeps only the texture's name.
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { name = texture != null ? texture.name : "" }; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { name = texture.name }; }
 	}
 
 	public class Material : Object
@@ -40,11 +33,7 @@ namespace UnityEngine
 
 	public sealed class Font : Object
 	{
-		[SerializeField] int m_LineHeight = 16;
-
-		public Font() { }
-
-		public int lineHeight { get { return m_LineHeight; } }
+		public int lineHeight { get { return 16; } }
 	}
 
 	public sealed class AudioClip : Object
@@ -54,8 +43,6 @@ namespace UnityEngine
 
 	public sealed class AnimationClip : Object
 	{
-		public AnimationClip() { }
-
 		// A blank clip: no keys, so no length.
 		public float length { get { return 0; } }
 	}
@@ -64,67 +51,52 @@ namespace UnityEngine
 	{
 		internal AnimationState(AnimationClip clip) { this.clip = clip; }
 
-		public AnimationClip clip { get; private set; }
+		public AnimationClip clip { get; }
 	}
 
-	public sealed class AudioSource : Behaviour
+	public sealed class AudioSource : Component
 	{
-		[SerializeField] AudioClip m_Clip;
 		[SerializeField] float m_Volume = 1;
-		[SerializeField] bool m_Loop;
-		bool playing;
 
-		public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
+		// Nothing is heard, so the clip and the loop flag are only kept.
+		public AudioClip clip { get; set; }
 
 		public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
 
-		public bool loop { get { return m_Loop; } set { m_Loop = value; } }
+		public bool loop { get; set; }
 
-		public bool isPlaying { get { return playing && gameObject.activeInHierarchy && enabled; } }
-
-		public void Play() { playing = m_Clip != null; }
-
-		public void Stop() { playing = false; }
+		public void Play() { }
 	}
 
 	// Clips are kept by name; playing one only reports whether it exists (nothing is animated).
-	public sealed class Animation : Behaviour
+	public sealed class Animation : Component
 	{
-		[SerializeField] AnimationClip m_Animation;
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
 		public void AddClip(AnimationClip clip, string newName) { states[newName] = new AnimationState(clip); }
 
-		public bool Play() { return m_Animation != null || states.Count > 0; }
+		public bool Play() { return states.Count > 0; }
 
 		public bool Play(string animation) { return states.ContainsKey(animation); }
 
 		public AnimationState this[string name] { get { return states.TryGetValue(name, out var s) ? s : null; } }
 	}
 
-	public sealed class Canvas : Behaviour
+	public sealed class Canvas : Component
 	{
-		[SerializeField] float m_ScaleFactor = 1;
-
-		public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value; } }
+		public float scaleFactor { get { return 1; } }
 
 		public static void ForceUpdateCanvases() { }
 	}
 
-	public sealed class CanvasGroup : Behaviour
+	public sealed class CanvasGroup : Component
 	{
 		[SerializeField] float m_Alpha = 1;
-		[SerializeField] bool m_Interactable = true;
-		[SerializeField] bool m_BlocksRaycasts = true;
 
 		public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
-
-		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-
-		public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
 	}
 
-	public sealed class Camera : Behaviour
+	public sealed class Camera : Component
 	{
 	}
 }

@@ -5,18 +5,14 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class YieldInstruction
-	{
-	}
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 
-	public sealed class WaitForEndOfFrame : YieldInstruction
+	public sealed class WaitForEndOfFrame
 	{
 	}
 
@@ -29,7 +25,7 @@ namespace UnityEngine
 
 		public bool MoveNext() { return keepWaiting; }
 
-		public virtual void Reset() { }
+		public void Reset() { }
 	}
 
 	public sealed class WaitWhile : CustomYieldInstruction
@@ -41,12 +37,11 @@ namespace UnityEngine
 		public override bool keepWaiting { get { return predicate(); } }
 	}
 
-	public sealed class Coroutine : YieldInstruction
+	public sealed class Coroutine
 	{
-		internal enum Wait { None, NextFrame, Seconds, EndOfFrame, Routine }
+		internal enum Wait { NextFrame, Seconds, EndOfFrame, Routine }
 
 		internal readonly MonoBehaviour owner;
-		internal readonly IEnumerator root;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		readonly List<Coroutine> waiters = new List<Coroutine>();
 		internal Wait wait;
@@ -57,16 +52,12 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			this.owner = owner;
-			root = routine;
 			stack.Push(routine);
 		}
-
-		internal void Stop() { done = true; }
 
 		// Runs the routine until it yields something that waits.
 		internal void Step()
 		{
-			wait = Wait.None;
 			while (!done)
 			{
 				var top = stack.Peek();

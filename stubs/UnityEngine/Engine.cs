@@ -2,22 +2,18 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 
 namespace UnityEngine
 {
 	public static class Engine
 	{
-		public static string ResourcesFolder = Path.Combine(AppContext.BaseDirectory, "Resources");
-
 		internal static readonly List<GameObject> objects = new List<GameObject>();
-		internal static readonly List<Behaviour> behaviours = new List<Behaviour>();
+		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, double>> pendingDestroys = new List<KeyValuePair<Object, double>>();
 		static HashSet<KeyCode> pendingKeys = new HashSet<KeyCode>();
 		internal static HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
-		internal static int assetMode;
 		internal static int frameCount;
 		internal static double time;
 		internal static bool endPass;
@@ -39,7 +35,6 @@ namespace UnityEngine
 			frameCount++;
 			time += deltaTime;
 			Time.deltaTime = deltaTime;
-			Time.time = (float)time;
 			keysDown = pendingKeys;
 			pendingKeys = new HashSet<KeyCode>();
 
@@ -48,17 +43,13 @@ namespace UnityEngine
 			{
 				if (b.started || !b.awoken || !Running(b)) continue;
 				b.started = true;
-				if (Messages.Send(b, Messages.Start) is IEnumerator routine) ((MonoBehaviour)b).StartCoroutine(routine);
+				if (Messages.Send(b, Messages.Start) is IEnumerator routine) b.StartCoroutine(routine);
 			}
 			foreach (var b in snapshot)
 				if (b.started && Running(b)) Messages.Send(b, Messages.Update);
 
 			foreach (var c in coroutines.ToArray())
-			{
-				if (c.done) continue;
-				if (c.wait == Coroutine.Wait.NextFrame && frameCount > c.waitFrame) c.Step();
-				else if (c.wait == Coroutine.Wait.Seconds && frameCount > c.waitFrame && time >= c.resumeTime - 1e-6) c.Step();
-			}
+				if (!c.done && frameCount > c.waitFrame && (c.wait == Coroutine.Wait.NextFrame || (c.wait == Coroutine.Wait.Seconds && time >= c.resumeTime - 1e-6))) c.Step();
 			endPass = true;
 			foreach (var c in coroutines.ToArray())
 				if (!c.done && c.wait == Coroutine.Wait.EndOfFrame && c.waitFrame <= frameCount) c.Step();
@@ -91,30 +82,30 @@ namespace UnityEngine
 			keysDown.Clear();
 			frameCount = 0;
 			time = 0;
-			Time.time = 0;
 			Time.deltaTime = 0;
 			QuitRequested = false;
 		}
 
-		static bool Running(Behaviour b) { return !b.destroyed && b.enabled && b.gameObject.Live && b.gameObject.activeInHierarchy; }
+		// The list holds scene behaviours only, and a destroyed object's behaviours are marked destroyed.
+		static bool Running(MonoBehaviour b) { return !b.destroyed && b.gameObject.activeInHierarchy; }
 
 		internal static void SendToAll(int message, params object[] args)
 		{
 			foreach (var b in behaviours.ToArray())
-				if (b.awoken && !b.destroyed && b.gameObject.Live && b.gameObject.activeInHierarchy) Messages.Send(b, message, args);
+				if (b.awoken && Running(b)) Messages.Send(b, message, args);
 		}
 
 		internal static void LogException(Exception e) { Console.Out.WriteLine("Exception: " + e); }
 
 		// Awake (once) and OnEnable for a behaviour whose object is now active in the hierarchy.
-		internal static void Wake(Behaviour b)
+		internal static void Wake(MonoBehaviour b)
 		{
 			if (!b.awoken)
 			{
 				b.awoken = true;
 				Messages.Send(b, Messages.Awake);
 			}
-			if (b.enabled && !b.enabledSent && !b.destroyed && b.gameObject.activeInHierarchy)
+			if (!b.enabledSent && !b.destroyed && b.gameObject.activeInHierarchy)
 			{
 				b.enabledSent = true;
 				Messages.Send(b, Messages.OnEnable);
@@ -132,7 +123,7 @@ namespace UnityEngine
 		internal static void Activate(GameObject go)
 		{
 			foreach (var c in go.components.ToArray())
-				if (c is Behaviour b && !b.destroyed && go.activeInHierarchy) Wake(b);
+				if (c is MonoBehaviour b && !b.destroyed && go.activeInHierarchy) Wake(b);
 			foreach (var child in go.transform.children.ToArray())
 				if (child.gameObject.activeSelfValue && go.activeInHierarchy) Activate(child.gameObject);
 		}
@@ -140,14 +131,14 @@ namespace UnityEngine
 		static void Deactivate(GameObject go)
 		{
 			foreach (var c in go.components.ToArray())
-				if (c is Behaviour b) Disable(b);
+				if (c is MonoBehaviour b) Disable(b);
 			foreach (var child in go.transform.children.ToArray())
 				if (child.gameObject.activeSelfValue) Deactivate(child.gameObject);
 		}
 
-		static void Disable(Behaviour b)
+		static void Disable(MonoBehaviour b)
 		{
-			if (b is MonoBehaviour mb) StopCoroutines(mb);
+			StopCoroutines(b);
 			if (!b.enabledSent) return;
 			b.enabledSent = false;
 			Messages.Send(b, Messages.OnDisable);
@@ -156,7 +147,7 @@ namespace UnityEngine
 		internal static void StopCoroutines(MonoBehaviour mb)
 		{
 			foreach (var c in coroutines)
-				if (c.owner == mb) c.Stop();
+				if (c.owner == mb) c.done = true;
 		}
 
 		internal static void ScheduleDestroy(Object obj, float t) { pendingDestroys.Add(new KeyValuePair<Object, double>(obj, time + Math.Max(0f, t))); }
@@ -172,13 +163,8 @@ namespace UnityEngine
 			else if (obj is Component c)
 			{
 				if (c is Transform) return;
-				if (c is Behaviour b)
-				{
-					Disable(b);
-					if (b.awoken) Messages.Send(b, Messages.OnDestroy);
-				}
+				Kill(c);
 				c.gameObject.components.Remove(c);
-				c.destroyed = true;
 			}
 			else obj.destroyed = true;
 		}
@@ -186,14 +172,20 @@ namespace UnityEngine
 		static void DestroyTree(GameObject go)
 		{
 			foreach (var c in go.components.ToArray())
-				if (c is Behaviour b) Disable(b);
+				if (c is MonoBehaviour b) Disable(b);
 			foreach (var child in go.transform.children.ToArray()) DestroyTree(child.gameObject);
-			foreach (var c in go.components.ToArray())
-			{
-				if (c is Behaviour b && b.awoken) Messages.Send(b, Messages.OnDestroy);
-				c.destroyed = true;
-			}
+			foreach (var c in go.components.ToArray()) Kill(c);
 			go.destroyed = true;
+		}
+
+		static void Kill(Component c)
+		{
+			if (c is MonoBehaviour b)
+			{
+				Disable(b);
+				if (b.awoken) Messages.Send(b, Messages.OnDestroy);
+			}
+			c.destroyed = true;
 		}
 	}
 }

@@ -3,11 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
 {
-	public class UIBehaviour : MonoBehaviour
-	{
-	}
-
-	public class EventSystem : UIBehaviour
+	public class EventSystem
 	{
 	}
 

@@ -10,22 +10,13 @@ namespace UnityEngine
 		internal bool activeSelfValue = true;
 		internal bool isAsset;
 
-		public GameObject() : this("New Game Object") { }
-
-		public GameObject(string name) : this(name, Engine.assetMode > 0) { }
-
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
-
 		internal GameObject(string name, bool asset)
 		{
 			this.name = name;
 			isAsset = asset;
 			var rt = new RectTransform();
 			rt.gameObjectRef = this;
-			this.components.Add(rt);
+			components.Add(rt);
 			if (!asset) Engine.objects.Add(this);
 		}
 
@@ -55,8 +46,6 @@ namespace UnityEngine
 			Engine.ActivationChanged(this, was);
 		}
 
-		public Component AddComponent(Type componentType) { return AttachComponent(componentType, true); }
-
 		public T AddComponent<T>() where T : Component { return (T)AttachComponent(typeof(T), true); }
 
 		internal Component AttachComponent(Type type, bool notify)
@@ -67,18 +56,12 @@ namespace UnityEngine
 			components.Add(c);
 			// A component added to a prefab asset is filled like a placeholder (prefabs here have no data of their own).
 			if (isAsset && notify) Placeholder.Fill(c, this, 2, 0);
-			if (!isAsset && c is Behaviour b)
+			if (!isAsset && c is MonoBehaviour b)
 			{
 				Engine.behaviours.Add(b);
 				if (notify && activeInHierarchy) Engine.Wake(b);
 			}
 			return c;
-		}
-
-		public Component GetComponent(Type type)
-		{
-			foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
-			return null;
 		}
 
 		public T GetComponent<T>()
@@ -95,8 +78,6 @@ namespace UnityEngine
 			return all.Length > 0 ? all[0] : default(T);
 		}
 
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			var list = new List<T>();
@@ -109,23 +90,6 @@ namespace UnityEngine
 			foreach (var c in go.components) if (c is T t) list.Add(t);
 			foreach (var child in go.transform.children)
 				if (includeInactive || child.gameObject.activeSelfValue) Collect(child.gameObject, includeInactive, list);
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			if (!activeInHierarchy) return default(T);
-			for (var t = transform; t != null; t = t.parentTransform)
-				foreach (var c in t.gameObject.components) if (c is T r) return r;
-			return default(T);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			var list = new List<T>();
-			for (var t = transform; t != null; t = t.parentTransform)
-				if (includeInactive || t.gameObject.activeInHierarchy)
-					foreach (var c in t.gameObject.components) if (c is T r) list.Add(r);
-			return list.ToArray();
 		}
 	}
 }

@@ -13,13 +13,11 @@ namespace UnityEngine
 {
 	public static class JsonUtility
 	{
-		public static string ToJson(object obj) { return ToJson(obj, false); }
-
-		public static string ToJson(object obj, bool prettyPrint)
+		public static string ToJson(object obj)
 		{
 			if (obj == null) return "";
 			var sb = new StringBuilder();
-			Json.WriteObject(sb, obj, obj.GetType(), prettyPrint, 0);
+			Json.WriteObject(sb, obj, obj.GetType(), 0);
 			return sb.ToString();
 		}
 
@@ -108,8 +106,6 @@ namespace UnityEngine
 			return list;
 		}
 
-		internal static void SetItem(IList list, int index, object value) { list[index] = value; }
-
 		internal static object Create(Type t)
 		{
 			if (t.IsValueType || t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
@@ -122,7 +118,7 @@ namespace UnityEngine
 	{
 		const int MaxDepth = 10;
 
-		internal static void WriteObject(StringBuilder sb, object obj, Type type, bool pretty, int depth)
+		internal static void WriteObject(StringBuilder sb, object obj, Type type, int depth)
 		{
 			sb.Append('{');
 			bool first = true;
@@ -130,21 +126,14 @@ namespace UnityEngine
 			{
 				if (!first) sb.Append(',');
 				first = false;
-				NewLine(sb, pretty, depth + 1);
 				Quote(sb, f.Name);
-				sb.Append(pretty ? ": " : ":");
-				WriteValue(sb, f.GetValue(obj), f.FieldType, pretty, depth + 1);
+				sb.Append(':');
+				WriteValue(sb, f.GetValue(obj), f.FieldType, depth + 1);
 			}
-			if (!first) NewLine(sb, pretty, depth);
 			sb.Append('}');
 		}
 
-		static void NewLine(StringBuilder sb, bool pretty, int depth)
-		{
-			if (pretty) sb.Append('\n').Append(' ', depth * 4);
-		}
-
-		static void WriteValue(StringBuilder sb, object v, Type t, bool pretty, int depth)
+		static void WriteValue(StringBuilder sb, object v, Type t, int depth)
 		{
 			var ci = CultureInfo.InvariantCulture;
 			if (typeof(Object).IsAssignableFrom(t))
@@ -167,14 +156,12 @@ namespace UnityEngine
 				for (int i = 0; i < n; i++)
 				{
 					if (i > 0) sb.Append(',');
-					NewLine(sb, pretty, depth + 1);
-					WriteValue(sb, list[i], et, pretty, depth + 1);
+					WriteValue(sb, list[i], et, depth + 1);
 				}
-				if (n > 0) NewLine(sb, pretty, depth);
 				sb.Append(']');
 			}
 			else if (depth > MaxDepth) sb.Append("{}");
-			else WriteObject(sb, v ?? Ser.Create(t), t, pretty, depth);
+			else WriteObject(sb, v ?? Ser.Create(t), t, depth);
 		}
 
 		static void Quote(StringBuilder sb, string s)
@@ -264,7 +251,7 @@ namespace UnityEngine
 				if (k != JsonValueKind.Array) return k == JsonValueKind.Null ? Ser.NewList(t, et, 0) : current;
 				var items = e.EnumerateArray().ToList();
 				var list = Ser.NewList(t, et, items.Count);
-				for (int i = 0; i < items.Count; i++) Ser.SetItem(list, i, ReadValue(items[i], et, null, depth + 1));
+				for (int i = 0; i < items.Count; i++) list[i] = ReadValue(items[i], et, null, depth + 1);
 				return list;
 			}
 			if (depth > MaxDepth) return current;

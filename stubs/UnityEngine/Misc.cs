@@ -33,26 +33,15 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Out.WriteLine(message); }
-
-		public static void LogWarning(object message) { Console.Out.WriteLine("Warning: " + message); }
-
-		public static void LogError(object message) { Console.Out.WriteLine("Error: " + message); }
-
-		public static void LogFormat(string format, params object[] args) { Console.Out.WriteLine(format, args); }
 	}
 
 	public static class Time
 	{
 		public static float deltaTime { get; internal set; }
-
-		public static float unscaledDeltaTime { get { return deltaTime; } }
-
-		public static float time { get; internal set; }
 	}
 
 	public enum KeyCode
 	{
-		None = 0,
 		Escape = 27
 	}
 
@@ -63,17 +52,12 @@ namespace UnityEngine
 
 	public static class Screen
 	{
-		public static int width { get { return 1080; } }
-
-		public static int height { get { return 1920; } }
-
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static int sleepTimeout { get; set; }
 	}
 
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public class TouchScreenKeyboard
@@ -120,25 +104,19 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)]
 	public class HeaderAttribute : Attribute
 	{
-		public readonly string header;
-
-		public HeaderAttribute(string header) { this.header = header; }
+		public HeaderAttribute(string header) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
 	public class SpaceAttribute : Attribute
 	{
-		public readonly float height;
-
-		public SpaceAttribute(float height) { this.height = height; }
+		public SpaceAttribute(float height) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public class MultilineAttribute : Attribute
 	{
-		public readonly int lines;
-
-		public MultilineAttribute(int lines) { this.lines = lines; }
+		public MultilineAttribute(int lines) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Component, Behaviour and MonoBehaviour (messages found by reflection, coroutines).
+// Stand-in for the Unity engine: Component and MonoBehaviour (messages found by reflection, coroutines).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,65 +10,51 @@ namespace UnityEngine
 	{
 		internal GameObject gameObjectRef;
 
-		internal override string GetName() { return gameObjectRef != null ? gameObjectRef.name : base.GetName(); }
-		internal override void SetName(string value) { if (gameObjectRef != null) gameObjectRef.name = value; else base.SetName(value); }
+		// A component's name is its object's name.
+		public override string name
+		{
+			get { return gameObjectRef.name; }
+			set { gameObjectRef.name = value; }
+		}
 
 		public GameObject gameObject { get { return gameObjectRef; } }
 
 		public Transform transform { get { return gameObjectRef.transform; } }
 
-		public Component GetComponent(Type type) { return gameObjectRef.GetComponent(type); }
-
 		public T GetComponent<T>() { return gameObjectRef.GetComponent<T>(); }
 
 		public T GetComponentInChildren<T>() { return gameObjectRef.GetComponentInChildren<T>(false); }
-
-		public T GetComponentInChildren<T>(bool includeInactive) { return gameObjectRef.GetComponentInChildren<T>(includeInactive); }
 
 		public T[] GetComponentsInChildren<T>() { return gameObjectRef.GetComponentsInChildren<T>(false); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return gameObjectRef.GetComponentsInChildren<T>(includeInactive); }
 
-		public T GetComponentInParent<T>() { return gameObjectRef.GetComponentInParent<T>(); }
-
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return gameObjectRef.GetComponentsInParent<T>(includeInactive); }
-	}
-
-	public class Behaviour : Component
-	{
-		internal bool awoken, started, enabledSent;
-		bool enabledValue = true;
-
-		public bool enabled
+		public T GetComponentInParent<T>()
 		{
-			get { return enabledValue; }
-			set
-			{
-				if (value == enabledValue) return;
-				enabledValue = value;
-				if (!awoken || !gameObjectRef.Live || !gameObjectRef.activeInHierarchy) return;
-				if (value && !enabledSent)
-				{
-					enabledSent = true;
-					Messages.Send(this, Messages.OnEnable);
-				}
-				else if (!value && enabledSent)
-				{
-					enabledSent = false;
-					Messages.Send(this, Messages.OnDisable);
-				}
-			}
+			var all = GetComponentsInParent<T>(false);
+			return gameObjectRef.activeInHierarchy && all.Length > 0 ? all[0] : default(T);
+		}
+
+		public T[] GetComponentsInParent<T>(bool includeInactive)
+		{
+			var list = new List<T>();
+			for (var t = transform; t != null; t = t.parentTransform)
+				if (includeInactive || t.gameObject.activeInHierarchy)
+					foreach (var c in t.gameObject.components) if (c is T r) list.Add(r);
+			return list.ToArray();
 		}
 	}
 
-	public class MonoBehaviour : Behaviour
+	public class MonoBehaviour : Component
 	{
+		internal bool awoken, started, enabledSent;
+
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (!gameObjectRef.Live || !gameObjectRef.activeInHierarchy)
 			{
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.Log("Error: Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
 				return null;
 			}
 			var c = new Coroutine(this, routine);
@@ -79,16 +65,8 @@ namespace UnityEngine
 
 		public void StopCoroutine(Coroutine routine)
 		{
-			if (routine != null && routine.owner == this) routine.Stop();
+			if (routine != null && routine.owner == this) routine.done = true;
 		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (var c in Engine.coroutines.ToArray())
-				if (c.owner == this && c.root == routine) c.Stop();
-		}
-
-		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 
 	// Unity messages looked up once per type: the most derived declaration wins, private or public.
@@ -112,9 +90,8 @@ namespace UnityEngine
 			return methods;
 		}
 
-		internal static object Send(Behaviour b, int message, params object[] args)
+		internal static object Send(MonoBehaviour b, int message, params object[] args)
 		{
-			if (!(b is MonoBehaviour)) return null;
 			var m = For(b.GetType())[message];
 			if (m == null) return null;
 			try

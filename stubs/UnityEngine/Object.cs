@@ -12,14 +12,11 @@ namespace UnityEngine
 		internal bool destroyed;
 		string objectName = "";
 
-		public string name
+		public virtual string name
 		{
-			get { return GetName(); }
-			set { SetName(value); }
+			get { return objectName; }
+			set { objectName = value ?? ""; }
 		}
-
-		internal virtual string GetName() { return objectName; }
-		internal virtual void SetName(string value) { objectName = value ?? ""; }
 
 		static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
 
@@ -48,72 +45,35 @@ namespace UnityEngine
 			Engine.ScheduleDestroy(obj, t);
 		}
 
-		public static void DontDestroyOnLoad(Object target) { }
+		public static T Instantiate<T>(T original) where T : Component { return Instantiate(original, null, false); }
 
-		public static T FindObjectOfType<T>() where T : Object
-		{
-			foreach (var go in Engine.objects)
-			{
-				if (go.destroyed || !go.activeInHierarchy) continue;
-				if (go is T g) return g;
-				foreach (var c in go.components) if (c is T t) return t;
-			}
-			return null;
-		}
-
-		public static Object Instantiate(Object original) { return Instantiate(original, null, false); }
-
-		public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false); }
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
+		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Component
 		{
 			if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-			if (original is GameObject go) return Cloner.CloneTree(go, parent, instantiateInWorldSpace).clone;
-			if (original is Component c)
-			{
-				var r = Cloner.CloneTree(c.gameObject, parent, instantiateInWorldSpace);
-				return r.map[c];
-			}
-			var copy = (Object)Activator.CreateInstance(original.GetType(), true);
-			Cloner.CopyFields(original, copy, null);
-			copy.name = original.name + "(Clone)";
-			return copy;
+			return (T)Cloner.CloneTree(original.gameObject, parent, worldPositionStays)[original];
 		}
-
-		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original, null, false); }
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate((Object)original, parent, false); }
-
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Instantiate((Object)original, parent, worldPositionStays); }
 	}
 
 	// Deep copy of a GameObject tree and of serialized values, with references into the tree remapped.
 	internal static class Cloner
 	{
-		internal class Result
+		// Returns the map from each original object to its copy.
+		internal static Dictionary<Object, Object> CloneTree(GameObject original, Transform parent, bool worldStays)
 		{
-			public GameObject clone;
-			public Dictionary<Object, Object> map = new Dictionary<Object, Object>();
-		}
-
-		internal static Result CloneTree(GameObject original, Transform parent, bool worldStays)
-		{
-			var r = new Result();
-			var live = !(parent != null && parent.gameObject.isAsset);
-			r.clone = CopyObjects(original, r.map, live);
-			foreach (var pair in r.map)
-				if (pair.Key is Component src) CopyFields(src, pair.Value, r.map);
-			r.clone.name = original.name + "(Clone)";
-			var t = r.clone.transform;
+			var map = new Dictionary<Object, Object>();
+			var live = parent == null || !parent.gameObject.isAsset;
+			var clone = CopyObjects(original, map, live);
+			foreach (var pair in map)
+				if (pair.Key is Component src)
+					foreach (var f in Ser.Fields(src.GetType())) f.SetValue(pair.Value, CopyValue(f.GetValue(src), f.FieldType, map, 0));
+			clone.name = original.name + "(Clone)";
 			if (parent != null)
 			{
-				var pos = worldStays ? original.transform.position : Vector3.zero;
-				t.parentTransform = parent;
-				parent.children.Add(t);
-				if (worldStays) t.position = pos;
+				clone.transform.Attach(parent);
+				if (worldStays) clone.transform.position = original.transform.position;
 			}
-			if (live && r.clone.activeInHierarchy) Engine.Activate(r.clone);
-			return r;
+			if (live && clone.activeInHierarchy) Engine.Activate(clone);
+			return map;
 		}
 
 		static GameObject CopyObjects(GameObject src, Dictionary<Object, Object> map, bool live)
@@ -127,19 +87,8 @@ namespace UnityEngine
 				var c = src.components[i];
 				map[c] = go.AttachComponent(c.GetType(), false);
 			}
-			foreach (var child in src.transform.children)
-			{
-				var cc = CopyObjects(child.gameObject, map, live);
-				cc.transform.parentTransform = go.transform;
-				go.transform.children.Add(cc.transform);
-			}
+			foreach (var child in src.transform.children) CopyObjects(child.gameObject, map, live).transform.Attach(go.transform);
 			return go;
-		}
-
-		internal static void CopyFields(object src, object dst, Dictionary<Object, Object> map)
-		{
-			foreach (var f in Ser.Fields(src.GetType()))
-				f.SetValue(dst, CopyValue(f.GetValue(src), f.FieldType, map, 0));
 		}
 
 		static object CopyValue(object v, Type t, Dictionary<Object, Object> map, int depth)
@@ -148,7 +97,7 @@ namespace UnityEngine
 			{
 				var o = v as Object;
 				if (o == null) return null;
-				return map != null && map.TryGetValue(o, out var m) ? m : o;
+				return map.TryGetValue(o, out var m) ? m : o;
 			}
 			if (t == typeof(string)) return v ?? "";
 			if (t.IsValueType) return v;
@@ -159,7 +108,7 @@ namespace UnityEngine
 				var src = v as IList;
 				var n = src == null ? 0 : src.Count;
 				var list = Ser.NewList(t, et, n);
-				for (int i = 0; i < n; i++) Ser.SetItem(list, i, CopyValue(src[i], et, map, depth + 1));
+				for (int i = 0; i < n; i++) list[i] = CopyValue(src[i], et, map, depth + 1);
 				return list;
 			}
 			var copy = Ser.Create(t);

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine: PlayerPrefs kept in a JSON file under Application.persistentDataPath.
-using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -9,7 +8,7 @@ namespace UnityEngine
 {
 	public static class PlayerPrefs
 	{
-		// Each value is kept with its kind ("i", "f" or "s") so that a Get of another kind answers the default, as in Unity.
+		// Each value is kept with its kind ("i" or "s") so that a Get of another kind answers the default, as in Unity.
 		static Dictionary<string, KeyValuePair<string, string>> values;
 		static string loadedFrom;
 
@@ -46,20 +45,9 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { Set(key, "i", value.ToString(CultureInfo.InvariantCulture)); }
 
-		public static float GetFloat(string key, float defaultValue) { var v = Get(key, "f"); return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture); }
-
-		public static void SetFloat(string key, float value) { Set(key, "f", value.ToString("R", CultureInfo.InvariantCulture)); }
-
 		public static string GetString(string key, string defaultValue) { return Get(key, "s") ?? defaultValue; }
 
 		public static void SetString(string key, string value) { Set(key, "s", value ?? ""); }
-
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-		public static void DeleteKey(string key)
-		{
-			if (Values.Remove(key)) Save();
-		}
 
 		public static void DeleteAll()
 		{
@@ -67,7 +55,7 @@ namespace UnityEngine
 			Save();
 		}
 
-		public static void Save()
+		static void Save()
 		{
 			var data = new Dictionary<string, string[]>();
 			foreach (var p in Values) data[p.Key] = new[] { p.Value.Key, p.Value.Value };

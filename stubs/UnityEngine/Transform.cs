@@ -8,14 +8,9 @@ namespace UnityEngine
 		internal Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
 		[SerializeField] Vector3 m_LocalScale = Vector3.one;
-		[SerializeField] Vector3 m_LocalEulerAngles;
 		[SerializeField] internal Vector3 m_LocalPosition;
 
-		public Transform parent
-		{
-			get { return parentTransform; }
-			set { SetParent(value, true); }
-		}
+		public Transform parent { get { return parentTransform; } }
 
 		public int childCount { get { return children.Count; } }
 
@@ -27,20 +22,15 @@ namespace UnityEngine
 			set { m_LocalScale = value; }
 		}
 
-		public Vector3 localPosition
-		{
-			get { return m_LocalPosition; }
-			set { m_LocalPosition = value; }
-		}
-
 		// World position: the sum of the local positions up the hierarchy (scale and rotation are ignored).
 		public Vector3 position
 		{
-			get { return parentTransform == null ? localPosition : parentTransform.position + localPosition; }
-			set { localPosition = parentTransform == null ? value : value - parentTransform.position; }
+			get { return parentTransform == null ? m_LocalPosition : parentTransform.position + m_LocalPosition; }
+			set { m_LocalPosition = parentTransform == null ? value : value - parentTransform.position; }
 		}
 
-		public void Rotate(float xAngle, float yAngle, float zAngle) { m_LocalEulerAngles += new Vector3(xAngle, yAngle, zAngle); }
+		// Nothing is drawn, so a rotation is not kept.
+		public void Rotate(float xAngle, float yAngle, float zAngle) { }
 
 		public void SetParent(Transform parent) { SetParent(parent, true); }
 
@@ -51,32 +41,38 @@ namespace UnityEngine
 			bool was = go.activeInHierarchy;
 			var pos = position;
 			if (parentTransform != null) parentTransform.children.Remove(this);
-			parentTransform = parent;
-			if (parent != null) parent.children.Add(this);
+			parentTransform = null;
+			if (parent != null) Attach(parent);
 			if (worldPositionStays) position = pos;
 			Engine.ActivationChanged(go, was);
 		}
 
-		public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
-
-		public void SetSiblingIndex(int index)
+		// Puts this last under parent without life-cycle messages (for objects being built).
+		internal void Attach(Transform parent)
 		{
-			if (parentTransform == null) return;
-			var list = parentTransform.children;
-			list.Remove(this);
-			list.Insert(Mathf.Clamp(index, 0, list.Count), this);
+			parentTransform = parent;
+			parent.children.Add(this);
 		}
 
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
+		public void SetAsFirstSibling()
+		{
+			if (parentTransform == null) return;
+			parentTransform.children.Remove(this);
+			parentTransform.children.Insert(0, this);
+		}
 
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
+		public void SetAsLastSibling()
+		{
+			if (parentTransform == null) return;
+			parentTransform.children.Remove(this);
+			parentTransform.children.Add(this);
+		}
 	}
 
 	// Pivot and anchors are fixed at the centre: rect comes from sizeDelta, localPosition follows anchoredPosition.
 	public sealed class RectTransform : Transform
 	{
 		[SerializeField] Vector2 m_SizeDelta = new Vector2(100, 100);
-		static readonly Vector2 pivot = new Vector2(0.5f, 0.5f);
 
 		public Vector2 anchoredPosition
 		{
@@ -90,31 +86,30 @@ namespace UnityEngine
 			set { m_SizeDelta = value; }
 		}
 
-		public Rect rect { get { return new Rect(-pivot.x * m_SizeDelta.x, -pivot.y * m_SizeDelta.y, m_SizeDelta.x, m_SizeDelta.y); } }
+		public Rect rect { get { return new Rect(Vector2.zero, m_SizeDelta); } }
 
+		// Moving one edge by d changes the size by d and moves the centre by d / 2.
 		public Vector2 offsetMin
 		{
-			get { return anchoredPosition - Scale(m_SizeDelta, pivot); }
+			get { return anchoredPosition - m_SizeDelta / 2; }
 			set
 			{
 				var change = value - offsetMin;
 				m_SizeDelta = m_SizeDelta - change;
-				anchoredPosition = anchoredPosition + Scale(change, Vector2.one - pivot);
+				anchoredPosition = anchoredPosition + change / 2;
 			}
 		}
 
 		public Vector2 offsetMax
 		{
-			get { return anchoredPosition + Scale(m_SizeDelta, Vector2.one - pivot); }
+			get { return anchoredPosition + m_SizeDelta / 2; }
 			set
 			{
 				var change = value - offsetMax;
 				m_SizeDelta = m_SizeDelta + change;
-				anchoredPosition = anchoredPosition + Scale(change, pivot);
+				anchoredPosition = anchoredPosition + change / 2;
 			}
 		}
-
-		static Vector2 Scale(Vector2 a, Vector2 b) { return new Vector2(a.x * b.x, a.y * b.y); }
 	}
 
 	public static class RectTransformUtility

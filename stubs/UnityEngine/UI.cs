@@ -1,11 +1,10 @@
 // Stand-in for the Unity engine: uGUI components (Text, Image, Button, InputField, ScrollRect) without drawing.
 using System;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public abstract class Graphic : UIBehaviour
+	public abstract class Graphic : MonoBehaviour
 	{
 		[SerializeField] Color m_Color = Color.white;
 		[SerializeField] Material m_Material;
@@ -18,11 +17,7 @@ namespace UnityEngine.UI
 		public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
 	}
 
-	public abstract class MaskableGraphic : Graphic
-	{
-	}
-
-	public class Image : MaskableGraphic
+	public class Image : Graphic
 	{
 		[SerializeField] Sprite m_Sprite;
 		[SerializeField] float m_FillAmount = 1;
@@ -32,20 +27,20 @@ namespace UnityEngine.UI
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
 	}
 
-	public class Text : MaskableGraphic
+	public class Text : Graphic
 	{
 		[SerializeField] string m_Text = "";
 		[SerializeField] Font m_Font;
 		[SerializeField] int m_FontSize = 14;
 
-		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
+		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 
 		public Font font { get { return m_Font; } set { m_Font = value; } }
 
 		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
 
 		// Text metrics without a font: a character is half the font size wide, a line 1.2 font sizes high.
-		public virtual float preferredWidth
+		public float preferredWidth
 		{
 			get
 			{
@@ -56,7 +51,7 @@ namespace UnityEngine.UI
 		}
 
 		// Lines wrap at the width of the text's rect.
-		public virtual float preferredHeight
+		public float preferredHeight
 		{
 			get
 			{
@@ -69,7 +64,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	public class Selectable : UIBehaviour
+	public class Selectable : MonoBehaviour
 	{
 		[SerializeField] bool m_Interactable = true;
 
@@ -78,55 +73,20 @@ namespace UnityEngine.UI
 
 	public class Button : Selectable
 	{
-		public class ButtonClickedEvent : UnityEvent
-		{
-		}
-
-		readonly ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-
-		public ButtonClickedEvent onClick { get { return m_OnClick; } }
+		public UnityEvent onClick { get; } = new UnityEvent();
 	}
 
 	public class InputField : Selectable
 	{
-		public class OnChangeEvent : UnityEvent<string>
-		{
-		}
-
-		public class SubmitEvent : UnityEvent<string>
-		{
-		}
-
 		[SerializeField] string m_Text = "";
-		readonly OnChangeEvent m_OnValueChanged = new OnChangeEvent();
-		readonly SubmitEvent m_OnEndEdit = new SubmitEvent();
 
-		public string text
-		{
-			get { return m_Text; }
-			set
-			{
-				value = value ?? "";
-				if (value == m_Text) return;
-				m_Text = value;
-				m_OnValueChanged.Invoke(value);
-			}
-		}
-
-		public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } }
-
-		public SubmitEvent onEndEdit { get { return m_OnEndEdit; } }
+		public string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 	}
 
-	public class ScrollRect : UIBehaviour
+	public class ScrollRect : MonoBehaviour
 	{
 		[SerializeField] RectTransform m_Content;
-		[SerializeField] float m_VerticalNormalizedPosition = 1;
 
-		public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-
-		public float verticalNormalizedPosition { get { return m_VerticalNormalizedPosition; } set { m_VerticalNormalizedPosition = Mathf.Clamp01(value); } }
-
-		public Vector2 velocity { get; set; }
+		public RectTransform content { get { return m_Content; } }
 	}
 }

@@ -4,15 +4,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		static readonly HttpClient client = new HttpClient();
-		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		readonly string address;
 		// As in Unity, a download is seen done only from the frame after the one that started it.
 		readonly int startFrame = Engine.frameCount;
@@ -47,15 +45,15 @@ namespace UnityEngine
 								request.Content.Headers.Remove(h.Key);
 								request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
 							}
-					using (var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
+					using (var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead))
 					{
 						var total = response.Content.Headers.ContentLength ?? 0;
 						var buffer = new MemoryStream();
-						using (var stream = await response.Content.ReadAsStreamAsync(cancel.Token))
+						using (var stream = await response.Content.ReadAsStreamAsync())
 						{
 							var chunk = new byte[16384];
 							int n;
-							while ((n = await stream.ReadAsync(chunk, 0, chunk.Length, cancel.Token)) > 0)
+							while ((n = await stream.ReadAsync(chunk, 0, chunk.Length)) > 0)
 							{
 								buffer.Write(chunk, 0, n);
 								if (total > 0) progressValue = Math.Min(0.99f, (float)buffer.Length / total);
@@ -66,10 +64,10 @@ namespace UnityEngine
 					}
 				}
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
 				data = new byte[0];
-				errorText = e is OperationCanceledException ? "Aborted" : "Cannot connect to destination host";
+				errorText = "Cannot connect to destination host";
 			}
 			progressValue = 1;
 			finished = true;
@@ -82,8 +80,6 @@ namespace UnityEngine
 		public bool isDone { get { return done; } }
 
 		public float progress { get { return progressValue; } }
-
-		public string url { get { return address; } }
 
 		public string error { get { return done ? errorText : null; } }
 
@@ -99,7 +95,7 @@ namespace UnityEngine
 			}
 		}
 
-		// A blank texture of the image's size (PNG or JPEG header), else 2x2.
+		// A blank texture of the image's size (from a PNG header; the server sends PNG), else 2x2.
 		public Texture2D texture
 		{
 			get
@@ -112,30 +108,9 @@ namespace UnityEngine
 					w = (b[16] << 24) | (b[17] << 16) | (b[18] << 8) | b[19];
 					h = (b[20] << 24) | (b[21] << 16) | (b[22] << 8) | b[23];
 				}
-				else if (b.Length > 4 && b[0] == 0xFF && b[1] == 0xD8)
-				{
-					for (int i = 2; i + 8 < b.Length;)
-					{
-						if (b[i] != 0xFF)
-						{
-							i++;
-							continue;
-						}
-						var marker = b[i + 1];
-						if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-						{
-							h = (b[i + 5] << 8) | b[i + 6];
-							w = (b[i + 7] << 8) | b[i + 8];
-							break;
-						}
-						i += 2 + ((b[i + 2] << 8) | b[i + 3]);
-					}
-				}
 				textureValue = new Texture2D(w, h) { name = address };
 				return textureValue;
 			}
 		}
-
-		public void Dispose() { cancel.Cancel(); }
 	}
 }
