@@ -90,6 +90,15 @@ public sealed class Harness : IDisposable
 		Engine.Frame(1f / 30);
 	}
 
+	/// <summary>The player's profile as the server keeps it (a new login with the device's id).</summary>
+	public ProfileData ServerProfile()
+	{
+		ProfileData profile = null;
+		game.network.Login(TelreTro.Core.DeviceId, x => profile = x);
+		Run(() => profile != null);
+		return profile;
+	}
+
 	public T Find<T>() where T : Component
 	{
 		return Engine.Roots.SelectMany(root => root.GetComponentsInChildren<T>(false)).FirstOrDefault();

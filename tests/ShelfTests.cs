@@ -33,15 +33,6 @@ public class ShelfTests
 		return view;
 	}
 
-	/// <summary>The player's profile as the server keeps it.</summary>
-	static ProfileData ServerProfile(Harness h)
-	{
-		ProfileData profile = null;
-		h.game.network.Login(Core.DeviceId, p => profile = p);
-		h.Run(() => profile != null);
-		return profile;
-	}
-
 	static string Text(LocalText label)
 	{
 		return label.target.text;
@@ -156,13 +147,13 @@ public class ShelfTests
 			Assert.IsType<Popup_SpecialOffer>(h.game.CurrentPopup);
 			h.Do("back");
 			h.Run(() => h.game.CurrentPopup is Popup_Shop && Popup_Shop.startTabIndex == 0);
-			Assert.False(ServerProfile(h).IsChapterPurchased(201));
+			Assert.False(h.ServerProfile().IsChapterPurchased(201));
 			h.game.ClosePopup(true);
 
 			var view = Read(h, 1, 102);
 			Assert.Equal(102, view.Data.chapterInfo.id);
 			Assert.Equal(new[] { 20, 1 }, BookManager.profile.wallet);
-			var server = ServerProfile(h);
+			var server = h.ServerProfile();
 			Assert.True(server.IsChapterPurchased(102));
 			Assert.Equal(new[] { 20, 1 }, server.wallet);
 		}
@@ -182,7 +173,7 @@ public class ShelfTests
 			Assert.IsType<State_Vitrine>(h.game.CurrentState);
 			Assert.True(Text(info.playReport).Contains("سارا") && info.resetButton.interactable);
 			Assert.Equal(BookManager.ChapterStatus.Continue, BookManager.ProgressStatus(info.Info));
-			var saved = ServerProfile(h).GetChapterProgress(101);
+			var saved = h.ServerProfile().GetChapterProgress(101);
 			Assert.True(saved.dialogId == 6 && saved.playTime >= 2 && saved.status == ChapterProgress.Status.Reading);
 		}
 	}
@@ -205,7 +196,7 @@ public class ShelfTests
 			h.Run(() => Text(((Popup_Reward)h.game.CurrentPopup).keyLabel) == "1");
 			h.Do("back");
 			Assert.Equal(102, ((Popup_VitrineInfo)h.game.CurrentPopup).Info.id);
-			var saved = ServerProfile(h).GetChapterProgress(101);
+			var saved = h.ServerProfile().GetChapterProgress(101);
 			Assert.True(saved.status == ChapterProgress.Status.Compeleted && saved.rate == 4);
 		}
 	}
@@ -225,7 +216,7 @@ public class ShelfTests
 			var info = (Popup_VitrineInfo)h.game.CurrentPopup;
 			h.Run(() => BookManager.ProgressStatus(info.Info) == BookManager.ChapterStatus.Start);
 			Assert.False(info.playReport.gameObject.activeSelf);
-			var saved = ServerProfile(h).GetChapterProgress(101);
+			var saved = h.ServerProfile().GetChapterProgress(101);
 			Assert.True(saved.dialogId == 0 && saved.status == ChapterProgress.Status.ReOpen);
 		}
 	}

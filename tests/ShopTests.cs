@@ -14,14 +14,6 @@ public class ShopTests
 		return h.Log().Contains("Adjust sent: " + aevent + " ");
 	}
 
-	static ProfileData ServerProfile(Harness h)
-	{
-		ProfileData profile = null;
-		h.game.network.Login(Core.DeviceId, p => profile = p);
-		h.Run(() => profile != null);
-		return profile;
-	}
-
 	/// <summary>Opens the shop and taps its big gem pack (the shop lists the packs biggest first).</summary>
 	static void TapGemPack(Harness h)
 	{
@@ -41,7 +33,7 @@ public class ShopTests
 			h.Run(() => Sent(h, "purchase_failed"));
 			Assert.Contains("[Store] buy Bazaar Consumable gem_200: not paid", h.Log());
 			Assert.IsType<Popup_Shop>(h.game.CurrentPopup);
-			Assert.Equal(20, ServerProfile(h).Gems);
+			Assert.Equal(20, h.ServerProfile().Gems);
 		}
 	}
 
@@ -57,7 +49,7 @@ public class ShopTests
 			Assert.Equal("20", counter.gemLabel.target.text);
 			h.Run(() => counter.gemLabel.target.text == "240");
 			Assert.Equal(240, BookManager.profile.Gems);
-			Assert.Equal(240, ServerProfile(h).Gems);
+			Assert.Equal(240, h.ServerProfile().Gems);
 			Assert.True(Sent(h, "purchase_success"));
 			Assert.Contains("[Store] consume Bazaar", h.Log());
 		}
@@ -73,7 +65,7 @@ public class ShopTests
 			Assert.True(h.game.profile.subscription);
 			Assert.Equal("sub_monthly", h.game.profile.subscriptionSku);
 			Assert.Equal(PurchaseProvider.Charkhoone, h.game.profile.subscriptionProvider);
-			Assert.True(ServerProfile(h).subscription);
+			Assert.True(h.ServerProfile().subscription);
 		}
 	}
 
@@ -98,7 +90,7 @@ public class ShopTests
 			h.Do("tap UiShopItemPresenter#1.OnClick");
 			h.Run(() => h.game.CurrentPopup == null);
 			Assert.False(BookManager.profile.subscription);
-			Assert.False(ServerProfile(h).subscription);
+			Assert.False(h.ServerProfile().subscription);
 		}
 	}
 
@@ -118,7 +110,7 @@ public class ShopTests
 			h.Do("tap Popup_CharKhone.OnSubscribe");
 			h.Run(() => h.game.CurrentPopup == null);
 			Assert.True(BookManager.profile.subscription);
-			Assert.True(ServerProfile(h).subscription);
+			Assert.True(h.ServerProfile().subscription);
 		}
 	}
 
@@ -143,7 +135,7 @@ public class ShopTests
 			h.Do("tap Popup_Profile.OnUnsubscription");
 			h.Do("tap Popup_ConfirmBox.OnConfirm true");
 			h.Run(() => h.game.CurrentPopup is State_Login);
-			Assert.False(ServerProfile(h).subscription);
+			Assert.False(h.ServerProfile().subscription);
 		}
 	}
 
@@ -165,7 +157,7 @@ public class ShopTests
 			h.Do("tap UiPurchaseProviderItem.purchaseButton");
 			h.Run(() => h.game.CurrentPopup is Popup_Purchased);
 			Assert.Null(h.Find<Popup_SpecialOffer>());
-			Assert.Equal(new[] { 120, 13 }, ServerProfile(h).wallet);
+			Assert.Equal(new[] { 120, 13 }, h.ServerProfile().wallet);
 		}
 	}
 
@@ -207,7 +199,7 @@ public class ShopTests
 			h.Do("tap DailyRewardItem.OnClaim");
 			h.Run(() => h.game.CurrentPopup is Popup_Purchased);
 			Assert.Equal(DailyRewardData.Status.Claimed, day.data.status);
-			Assert.Equal(new[] { 25, 3 }, ServerProfile(h).wallet);
+			Assert.Equal(new[] { 25, 3 }, h.ServerProfile().wallet);
 			Assert.False(BookManager.profile.dailyLoginRewardReady);
 
 			// The server's base call shows the days of the last player: a fresh one must be last for the next game.

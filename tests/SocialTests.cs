@@ -48,15 +48,6 @@ public class SocialTests
 		h.Run(() => h.game.CurrentPopup is Popup_VitrineInfo);
 	}
 
-	/// <summary>The player as the server keeps it (a new login).</summary>
-	internal static ProfileData ServerProfile(Harness h)
-	{
-		ProfileData profile = null;
-		h.game.network.Login(Core.DeviceId, x => profile = x);
-		h.Run(() => profile != null);
-		return profile;
-	}
-
 	internal static CommentItemData OwnComment(Harness h, long chapterId)
 	{
 		CommentItemData own = null;
@@ -86,7 +77,7 @@ public class SocialTests
 			h.Run(() => h.game.CurrentPopup is Popup_ConfirmBox);
 			Assert.True(Shows(LocalizationService.Get(111054)));
 			Assert.Equal("Lovely story", OwnComment(h, 101).comment);
-			Assert.Equal(4, ServerProfile(h).GetChapterProgress(101).rate);
+			Assert.Equal(4, h.ServerProfile().GetChapterProgress(101).rate);
 		}
 	}
 
@@ -108,7 +99,7 @@ public class SocialTests
 			Assert.Contains("[RateUs]  " + h.game.config.rateUsLink, h.Log());
 			Assert.True(LocalSettings.CanRateUs);
 			Assert.True(h.game.CurrentPopup is Popup_VitrineInfo);
-			Assert.Equal(5, ServerProfile(h).GetChapterProgress(101).rate);
+			Assert.Equal(5, h.ServerProfile().GetChapterProgress(101).rate);
 			Assert.Equal("Great fun", OwnComment(h, 101).comment);
 		}
 	}
@@ -164,7 +155,7 @@ public class SocialTests
 			h.Do("type Popup_Profile.userName Nima");
 			h.Do("back");
 			h.Run(() => h.game.CurrentPopup == null);
-			var saved = ServerProfile(h);
+			var saved = h.ServerProfile();
 			Assert.Equal("Nima", saved.nickName);
 			Assert.True(saved.connectToInstagram && saved.connectToTelegram && saved.invitationCodeUsed);
 			Assert.Equal(new[] { 20 + 10 + 10 + 15, 3 + 1 }, saved.wallet.Take(2));
@@ -189,7 +180,7 @@ public class SocialTests
 			h.Do("type Popup_VitrineSettings.nickName Reza");
 			h.Do("back");
 			h.Run(() => h.game.CurrentPopup == null);
-			Assert.Equal("Reza", ServerProfile(h).nickName);
+			Assert.Equal("Reza", h.ServerProfile().nickName);
 		}
 	}
 
@@ -211,7 +202,7 @@ public class SocialTests
 			h.Do("tap Popup_StorySettings.BackToMain");
 			h.Run(() => h.Find<Popup_VitrineInfo>() != null);
 			Assert.True(h.game.CurrentState is State_Vitrine);
-			Assert.NotNull(ServerProfile(h).GetChapterProgress(101));
+			Assert.NotNull(h.ServerProfile().GetChapterProgress(101));
 		}
 	}
 
@@ -231,7 +222,7 @@ public class SocialTests
 			h.Do("tap TutorialButton.button");
 			h.Run(() => h.game.CurrentState is State_BookView);
 			Assert.Equal(1, LocalSettings.Logins);
-			Assert.NotNull(ServerProfile(h).GetChapterProgress(101));
+			Assert.NotNull(h.ServerProfile().GetChapterProgress(101));
 		}
 	}
 
