@@ -82,6 +82,16 @@ public sealed class Harness : IDisposable
 		return this;
 	}
 
+	/// <summary>Taps a book on the shelf, starts the chapter its details show and runs until the first dialog is up.</summary>
+	public State_BookView Read(int bookId)
+	{
+		VitrineItem.all.First(x => x && x.data.id == bookId).OnClick();
+		Run(() => game.CurrentPopup is Popup_VitrineInfo);
+		Do("tap Popup_VitrineInfo.OnStartStory");
+		Run(() => game.CurrentState is State_BookView view && view.playTimeText.target.text.Length > 0);
+		return (State_BookView)game.CurrentState;
+	}
+
 	/// <summary>A typed line, as the host takes it; a line that fails fails the test.</summary>
 	public void Do(string line)
 	{

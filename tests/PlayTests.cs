@@ -11,12 +11,7 @@ public class PlayTests
 	/// <summary>Clears the start-up popups, opens book 1 and starts its free chapter 101.</summary>
 	static ChapterProgress ToChapter(Harness h)
 	{
-		h.ToClearShelf();
-		VitrineItem.all.First(x => x.data.id == 1).OnClick();
-		h.Run(() => h.game.CurrentPopup is Popup_VitrineInfo);
-		h.Do("tap Popup_VitrineInfo.OnStartStory");
-		h.Run(() => h.game.CurrentState is State_BookView view && view.playTimeText.target.text != "");
-		return ((State_BookView)h.game.CurrentState).Data.chapterProgress;
+		return h.ToClearShelf().Read(1).Data.chapterProgress;
 	}
 
 	/// <summary>Taps the background until the next dialog shows (the first tap may only finish the typing).</summary>

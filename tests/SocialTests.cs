@@ -30,18 +30,10 @@ public class SocialTests
 		VitrineItem.all.First(x => x && x.data.id == id).OnClick();
 	}
 
-	/// <summary>Starts the chapter of the open details popup and runs until its first dialog is up.</summary>
-	internal static void OpenChapter(Harness h)
-	{
-		h.Do("tap Popup_VitrineInfo.OnStartStory");
-		h.Run(() => h.game.CurrentState is State_BookView view && view.playTimeText.target.text.Length > 0);
-	}
-
 	/// <summary>Opens chapter 101 (free) and leaves it: its details popup is open again.</summary>
 	internal static void ReadChapter101(Harness h)
 	{
-		OpenBook(h, 1);
-		OpenChapter(h);
+		h.Read(1);
 		h.Do("back");
 		h.Run(() => h.game.CurrentPopup is Popup_Tutorial);
 		h.Do("tap Popup_Tutorial.Exit");
@@ -189,8 +181,7 @@ public class SocialTests
 	{
 		using (var h = Shelf())
 		{
-			OpenBook(h, 1);
-			OpenChapter(h);
+			h.Read(1);
 			h.Do("tap State_BookView.OnStorySettings");
 			h.Do("tap Popup_StorySettings.OnMusicToggle");
 			Assert.False(LocalSettings.MusicStatus);
