@@ -113,11 +113,16 @@ public class Game : GameManager
 		OpenState<State_Vitrine>();
 
 		// On the HamrahVas market a non-subscribed user gets the phone sign-up queued first, with
-		// delay 0.
+		// delay 0; on the Charkhooneh market, the Charkhoone subscription.
 		if (network.market == Network.Market.HamrahVas && BookManager.profile.IsSubscribed == false)
 			PopupQueue.Add(0, () =>
 			{
 				OpenPopup<State_Login>();
+			});
+		if (network.market == Network.Market.Charkhooneh && BookManager.profile.IsSubscribed == false)
+			PopupQueue.Add(0, () =>
+			{
+				OpenPopup<Popup_CharKhone>();
 			});
 
 		//tutorial

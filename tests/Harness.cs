@@ -18,7 +18,8 @@ public sealed class Harness : IDisposable
 	static readonly GameServer.Server server = StartServer();
 	static readonly TextWriter console = System.Console.Out;
 
-	public readonly Game game;
+	public Game game;
+	readonly Network.Market market;
 	readonly StringWriter output = new StringWriter();
 	readonly string folder = Path.Combine(Path.GetTempPath(), "story-test-" + Guid.NewGuid().ToString("N"));
 
@@ -37,7 +38,16 @@ public sealed class Harness : IDisposable
 		com.adjust.sdk.Adjust.Tracked.Clear();
 		DeviceNotifications.Scheduled.Clear();
 		System.Console.SetOut(output);
+		this.market = market;
 		game = Scene.Load(server.Url, market, folder);
+	}
+
+	/// <summary>Quits and starts the game again on the same device (data folder).</summary>
+	public Harness Restart()
+	{
+		Engine.Reset();
+		game = Scene.Load(server.Url, market, folder);
+		return this;
 	}
 
 	/// <summary>Runs frames of 1/30 s until the condition holds; fails after the given real seconds.</summary>

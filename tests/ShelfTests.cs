@@ -196,6 +196,8 @@ public class ShelfTests
 			h.Run(() => Text(((Popup_Reward)h.game.CurrentPopup).keyLabel) == "1");
 			h.Do("back");
 			Assert.Equal(102, ((Popup_VitrineInfo)h.game.CurrentPopup).Info.id);
+			var vitrine = (State_Vitrine)h.game.CurrentState;
+			h.Run(() => Text(vitrine.playerGems) == "22" && Text(vitrine.playerKeys) == "4");
 			var saved = h.ServerProfile().GetChapterProgress(101);
 			Assert.True(saved.status == ChapterProgress.Status.Compeleted && saved.rate == 4);
 		}
@@ -296,7 +298,7 @@ public class ShelfRuleTests
 			h.game.OnBackButton += backs.Add;
 			var vitrine = h.game.CurrentState;
 			var state = h.game.OpenState<StackState>();
-			Assert.True(h.game.CurrentState == state && !vitrine.gameObject.activeSelf && h.game.CurrentPopup == null);
+			Assert.True(h.game.CurrentState == state && vitrine.gameObject.activeSelf && h.game.CurrentPopup == null);
 			var first = h.game.OpenPopup<StackPopup>();
 			var slow = h.game.OpenPopup<SlowPopup>();
 			Assert.Same(slow, h.game.CurrentPopup);

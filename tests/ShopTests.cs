@@ -95,22 +95,29 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void CharKhonePopupSubscribesOnlyWhenTheStorePays()
+	public void CharkhoonehStartOpensTheCharKhonePopupUntilTheStorePays()
 	{
-		using (var h = new Harness().ToClearShelf())
+		using (var h = new Harness(Network.Market.Charkhooneh).ToShelf())
 		{
-			h.game.OpenPopup<Popup_CharKhone>();
+			h.Run(() => h.game.CurrentPopup is Popup_CharKhone);
 			h.Wait(0.1f);
 			h.Do("tap Popup_CharKhone.OnSubscribe");
 			h.Run(() => h.Log().Contains("sub_monthly: not paid"));
 			h.Wait(2);
 			Assert.IsType<Popup_CharKhone>(h.game.CurrentPopup);
+			h.Do("tap Popup_CharKhone.OnClose");
+			Assert.False(h.game.CurrentPopup is Popup_CharKhone);
 
+			h.Restart().ToShelf().Run(() => h.game.CurrentPopup is Popup_CharKhone);
+			h.Wait(0.1f);
 			StoreBilling.Paying = true;
 			h.Do("tap Popup_CharKhone.OnSubscribe");
-			h.Run(() => h.game.CurrentPopup == null);
+			h.Run(() => !(h.game.CurrentPopup is Popup_CharKhone));
 			Assert.True(BookManager.profile.subscription);
 			Assert.True(h.ServerProfile().subscription);
+
+			h.Restart().ToShelf().Run(() => h.game.CurrentPopup is Popup_Tutorial);
+			Assert.True(h.game.profile.subscription);
 		}
 	}
 
@@ -129,6 +136,8 @@ public class ShopTests
 			h.Run(() => !(h.game.CurrentPopup is State_Login));
 			Assert.True(h.game.profile.subscription);
 			Assert.Equal(new[] { 30, 4 }, BookManager.profile.wallet);
+			h.Restart().ToClearShelf();
+			Assert.True(h.game.profile.subscription);
 
 			h.Do("tap State_Vitrine.OnLogoClick");
 			h.Run(() => h.game.CurrentPopup is Popup_Profile);

@@ -163,6 +163,7 @@ public class SocialTests
 			var settings = h.Find<Popup_VitrineSettings>();
 			h.Do("tap Popup_VitrineSettings.OnMusicToggle");
 			Assert.False(LocalSettings.MusicStatus);
+			Assert.Equal(0, UnityEngine.AudioListener.volume);
 			Assert.True(settings.musicToggleOff.gameObject.activeSelf && !settings.musicToggleOn.gameObject.activeSelf);
 			h.Do("tap Popup_VitrineSettings.OnMoreGames");
 			Assert.Contains("OpenURL " + h.game.config.norbevexMoreGamesLink, h.Log());
@@ -173,6 +174,8 @@ public class SocialTests
 			h.Do("back");
 			h.Run(() => h.game.CurrentPopup == null);
 			Assert.Equal("Reza", h.ServerProfile().nickName);
+			h.Restart().ToShelf();
+			Assert.Equal(0, UnityEngine.AudioListener.volume);
 		}
 	}
 
@@ -186,6 +189,9 @@ public class SocialTests
 			h.Do("tap Popup_StorySettings.OnMusicToggle");
 			Assert.False(LocalSettings.MusicStatus);
 			Assert.True(h.Find<Popup_StorySettings>().musicToggleOff.gameObject.activeSelf);
+			Assert.Equal(0, UnityEngine.AudioListener.volume);
+			h.Do("tap Popup_StorySettings.OnMusicToggle");
+			Assert.Equal(1, UnityEngine.AudioListener.volume);
 			h.Do("tap Popup_StorySettings.OnShare");
 			Assert.Contains("[Share]", h.Log());
 			Assert.Null(h.game.CurrentPopup);

@@ -21,7 +21,6 @@ public class GameManager : Base
 
 	public T OpenState<T>() where T : GameState
 	{
-		if (CurrentState) CurrentState.gameObject.SetActive(false);
 		return Open<T>(states);
 	}
 
@@ -38,14 +37,14 @@ public class GameManager : Base
 	}
 
 	/// <summary>
-	/// Takes the state or popup off its stack at once (a closed state shows the one below) and destroys
+	/// Takes the state or popup off its stack at once (the states below the top one are left as they are) and destroys
 	/// it after its PreClose time.
 	/// </summary>
 	internal void Close(GameState state)
 	{
 		if (state == null) return;
 		var delay = state.PreClose();
-		if (states.Remove(state) && CurrentState) CurrentState.gameObject.SetActive(true);
+		states.Remove(state);
 		popups.Remove(state);
 		loaders.Remove(state);
 		Destroy(state.gameObject, delay);
@@ -63,6 +62,7 @@ public class GameManager : Base
 	private void OnEnable()
 	{
 		gameManager = this as Game;
+		AudioListener.volume = LocalSettings.MusicStatus ? 1 : 0;
 	}
 
 	/// <summary>

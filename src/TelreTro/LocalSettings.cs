@@ -8,7 +8,10 @@ public static class LocalSettings
 	public static bool DisplayConsole { get { return GetBool("DisplayConsole", false); } set { SetBool("DisplayConsole", value); } }
 	public static bool CanRateUs { get { return GetBool("CanRateUs", true); } set { SetBool("CanRateUs", value); } }
 	public static bool CanDisplayAdvisor { get { return GetBool("CanDisplayAdvisor", true); } set { SetBool("CanDisplayAdvisor", value); } }
-	public static bool MusicStatus { get { return GetBool("MusicStatus", true); } set { SetBool("MusicStatus", value); } }
+	/// <summary>
+	/// Music on or off: the volume of all the game's sound, applied when set and at start-up (GameManager).
+	/// </summary>
+	public static bool MusicStatus { get { return GetBool("MusicStatus", true); } set { SetBool("MusicStatus", value); AudioListener.volume = value ? 1 : 0; } }
 
 	public static int Logins { get { return GetInt("Logins", 0); } set { SetInt("Logins", value); } }
 	public static int LatestNewsId { get { return GetInt("LatestNewsId", 0); } set { SetInt("LatestNewsId", value); } }

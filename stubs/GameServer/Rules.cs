@@ -121,7 +121,7 @@ namespace GameServer
 			var post = (string.IsNullOrWhiteSpace(body) ? null : JsonNode.Parse(body)) as JsonObject ?? new JsonObject();
 			switch (path)
 			{
-				case "game/base": return Base();
+				case "game/base": return Base((int)Num(query["marketId"]));
 				case "account/login": return Login(Str(post, "identity"), null);
 				case "account/login-username": return LoginUser(post);
 			}
@@ -160,8 +160,9 @@ namespace GameServer
 			return player == null ? new Reply("access_denied") : call(player);
 		}
 
-		// The daily states are those of the player who logged in last (a new player's before anyone did).
-		private Reply Base()
+		// The daily states are those of the player who logged in last (a new player's before anyone did); the purchase
+		// providers are those that the market offers.
+		private Reply Base(int market)
 		{
 			var config = game["config"].DeepClone();
 			config["cdnAddress"] = url;
@@ -185,7 +186,7 @@ namespace GameServer
 				["books"] = BookList(null),
 				["adProviders"] = game["adProviders"].DeepClone(),
 				["dailyLoginRewardInfos"] = daily,
-				["purchaseProviders"] = game["purchaseProviders"].DeepClone()
+				["purchaseProviders"] = new JsonArray(game["purchaseProviders"].AsArray().Where(x => x["markets"].AsArray().Any(m => (int)m == market)).Select(x => x.DeepClone()).ToArray())
 			});
 		}
 

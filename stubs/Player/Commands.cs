@@ -44,7 +44,17 @@ public static class Commands
 
 	static IEnumerable<Component> Live()
 	{
-		return Engine.Roots.ToList().SelectMany(root => root.GetComponentsInChildren<Component>(false));
+		return Engine.Roots.ToList().SelectMany(root => root.GetComponentsInChildren<Component>(false)).Where(c => !Covered(c.transform));
+	}
+
+	/// <summary>The current state covers what the Game holds before it, as the player draws the Game's children in order.</summary>
+	static bool Covered(Transform t)
+	{
+		var game = Scene.game;
+		if (!game || !game.CurrentState) return false;
+		for (; t.parent != null; t = t.parent)
+			if (t.parent == game.transform) return t.GetSiblingIndex() < game.CurrentState.transform.GetSiblingIndex();
+		return false;
 	}
 
 	/// <summary>"Type" or "Type#n" (n from 1, in hierarchy order) among the active components.</summary>

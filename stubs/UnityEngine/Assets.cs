@@ -54,6 +54,12 @@ namespace UnityEngine
 		public AnimationClip clip { get; }
 	}
 
+	// Nothing is heard, so the volume of all sound is only kept.
+	public sealed class AudioListener : Component
+	{
+		public static float volume { get; set; } = 1;
+	}
+
 	public sealed class AudioSource : Component
 	{
 		[SerializeField] float m_Volume = 1;

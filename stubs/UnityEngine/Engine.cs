@@ -84,6 +84,7 @@ namespace UnityEngine
 			time = 0;
 			Time.deltaTime = 0;
 			QuitRequested = false;
+			AudioListener.volume = 1;
 		}
 
 		// The list holds scene behaviours only, and a destroyed object's behaviours are marked destroyed.

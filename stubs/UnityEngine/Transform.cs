@@ -16,6 +16,8 @@ namespace UnityEngine
 
 		public Transform GetChild(int index) { return children[index]; }
 
+		public int GetSiblingIndex() { return parentTransform == null ? 0 : parentTransform.children.IndexOf(this); }
+
 		public Vector3 localScale
 		{
 			get { return m_LocalScale; }
