@@ -18,7 +18,7 @@ static class Program
 	{
 		var server = Setting(args, "server", "http://127.0.0.1:5080/");
 		var market = Enum.Parse<Network.Market>(Setting(args, "market", "Bazaar"), true);
-		var data = Setting(args, "data", "player-data");
+		var data = Path.GetFullPath(Setting(args, "data", "player-data"));
 		Scene.Load(server, market, data);
 
 		var lines = new BlockingCollection<string>();
