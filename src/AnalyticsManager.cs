@@ -376,7 +376,7 @@ public class AnalyticsManager : Base
                     }
                     anEvent
                         .Add(AParam.general_type, HParam.session)
-                        .Add(AParam.activity_name, HParam.session_start)
+                        .Add(AParam.general_name, HParam.session_start)
                         .Add(AParam.page_type, HParam.surface)
                         .Add(AParam.page_name, HParam.splash)
                         .Add(AParam.activity_type, HParam.surface)

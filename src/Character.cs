@@ -44,7 +44,7 @@ public class Character : Base
     /// <summary>
     /// Only the highest changed part is rebuilt: a new body rebuilds all three, a new face rebuilds
     /// face and hair, a new hair rebuilds hair; with no parts yet, or nothing changed, the last
-    /// branch builds all three.
+    /// branch builds all three, in place of any old ones.
     /// </summary>
     public Character Setup(AssetItem bodyPrefab, AssetItem facePrefab, AssetItem hairPrefab, int effectId)
     {
@@ -84,6 +84,7 @@ public class Character : Base
         }
         else
         {
+            if (body) Destroy(body.gameObject);
             body = bodyPrefab.Clone<CharacterItem>();
             face = facePrefab.Clone<CharacterItem>();
             hair = hairPrefab.Clone<CharacterItem>();

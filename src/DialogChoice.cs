@@ -21,6 +21,7 @@ public class DialogChoice : DialogText
     protected State_BookView owner;
     private float timeCounter = -1;
     private WaitForSeconds waitForChoices = new WaitForSeconds(0.1f);
+    private Coroutine displayChoices;
 
     public virtual DialogChoice UpdateData(DialogData dlg, State_BookView ownerBookView)
     {
@@ -35,10 +36,12 @@ public class DialogChoice : DialogText
             mover.Destination += Vector3.down * movePerChoice * content.childCount;
         }
 
+        // The last dialog's choices stop coming before they are removed.
+        if (displayChoices != null) StopCoroutine(displayChoices);
         content.RemoveChildren();
         if (dlg.HasChoices)
         {
-            StartCoroutine(DisplayChoices(dlg, ownerBookView));
+            displayChoices = StartCoroutine(DisplayChoices(dlg, ownerBookView));
         }
 
         // A Time of zero or less means no timer, so Update never moves on by itself.

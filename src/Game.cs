@@ -231,8 +231,8 @@ public class Game : GameManager
 		Debug.Log("Update profile subscription state...");
 		Base.gameManager.profile.subscription = subscribed;
 		Base.gameManager.profile.subscriptionToken = subtoken;
-		Base.gameManager.profile.subscriptionSku = subdata == null ? string.Empty : subdata.sku;
-		Base.gameManager.profile.subscriptionProvider = subprovider != null ? subprovider.provider : PurchaseProvider.Null;
+		Base.gameManager.profile.subscriptionSku = subscribed && subdata != null ? subdata.sku : string.Empty;
+		Base.gameManager.profile.subscriptionProvider = subscribed && subprovider != null ? subprovider.provider : PurchaseProvider.Null;
 
 		Debug.Log("Calling next task...");
 		nextTask.Invoke();

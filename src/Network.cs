@@ -41,10 +41,10 @@ public class Network : Base
 	#region Private methods
 	/// <summary>
 	/// Shared request path for all endpoints. When caller is non-null and the server answers
-	/// access_denied while username and password are stored, it logs in again with those and then
-	/// runs caller instead of callback. Callers pass a lambda that repeats the same request, so the
-	/// retried request goes out with the refreshed token. With a null caller, or no stored
-	/// credentials, the denied response goes straight to callback.
+	/// access_denied while username and password are stored, it logs in again with those and, once
+	/// that login succeeds, runs caller instead of callback. Callers pass a lambda that repeats the
+	/// same request, so the retried request goes out with the refreshed token. With a null caller,
+	/// no stored credentials or a failed login, the denied response goes to callback.
 	/// </summary>
 	private void DownloadData<T>(string url, byte[] postData, Action<ResponseBase<T>> caller, Action<ResponseBase<T>> callback)
 	{
@@ -58,17 +58,18 @@ public class Network : Base
 			var res = JsonUtility.FromJson<ResponseBase<T>>(resjson);
 
 			// Any non-ok message is reported along with the URL, the posted body and the raw
-			// reply.
+			// reply; the username login's body is left out, since it carries the password.
 			if (res.msg != Message.ok)
 			{
-				AnalyticsManager.Set(AParam.value_error, url + "\n" + (postData != null ? Encoding.UTF8.GetString(postData) : string.Empty) + resjson);
+				AnalyticsManager.Set(AParam.value_error, url + "\n" + (postData != null && !url.EndsWith("account/login-username") ? Encoding.UTF8.GetString(postData) : string.Empty) + resjson);
 				AnalyticsManager.Send(AEvent.server_error);
 			}
 
 			if (caller != null && res.msg == Message.access_denied && MonoEx.HasContent(username) && MonoEx.HasContent(password))
 			{
-				// The replayed caller gets the old denied response, not the new login result.
-				Login(username, password, (response, profile) => { caller.Invoke(res); });
+				// The replayed caller gets the old denied response, not the new login result; a failed
+				// login hands the denied response to callback instead.
+				Login(username, password, (response, profile) => { if (response == Message.ok) caller.Invoke(res); else callback.Invoke(res); });
 			}
 			else
 			{
@@ -250,9 +251,10 @@ public class Network : Base
 			});
 	}
 	/// <summary>
-	/// Ids missing from the list filled by GetBaseItem are skipped without any message. This means
-	/// GetBaseItem must run first or nothing is loaded. The callback fires only after the shared
-	/// loader has no download in progress, including downloads started by other requests.
+	/// Ids missing from the list filled by GetBaseItem, and bundles whose download fails, are
+	/// skipped without any message. This means GetBaseItem must run first or nothing is loaded.
+	/// The callback fires only after the shared loader has no download in progress, including
+	/// downloads started by other requests.
 	/// </summary>
 	public IEnumerator GetAssetBundles(IList<int> bundleList, Action callback)
 	{
@@ -263,7 +265,7 @@ public class Network : Base
 			{
 				loader.DownloadAndCache(bundleAddress.uri, bundleAddress.version, (ws) =>
 				{
-					TelreTro.AssetData.LoadEncrypted(bundleAddress.id, ws.bytes);
+					if (ws != null) TelreTro.AssetData.LoadEncrypted(bundleAddress.id, ws.bytes);
 				});
 			}
 		}

@@ -35,6 +35,7 @@ public class Popup_DailyReward : GameState
         }
 
         reward = BookManager.dailyRewards.Find(x => x.status == DailyRewardData.Status.Ready);
+        if (reward == null) return;
 
         // Analytics
         AnalyticsManager.Set(AParam.value_day_number, reward.id);

@@ -52,6 +52,8 @@ public class Popup_LowCurrency : TelreTro.GameState
             {
                 if (!success)
                     gameManager.OpenPopup<Popup_LowCurrency>().Setup(viewdata, reqKeys, reqGems, adReason, callback);
+                else
+                    callback.Invoke(true);
             });
 
             return this;

@@ -87,9 +87,8 @@ public class Popup_RateChapter : GameState
         // The popup closes before the callback, so the callback runs with this popup already gone.
         Back();
 
-        // This is true for any non-blank text, even one of two characters or fewer that was never
-        // sent.
-        var isNewComment = playerComment.text.Trim().CleanFromCode().HasContent();
+        // True when OnSend sent the text, that is, when it is longer than two characters.
+        var isNewComment = playerComment.text.Trim().CleanFromCode().Length > 2;
         // if user is happy about your game, forward him to store to rate it
         if (rateValue > 4 && isNewComment)
         {

@@ -28,6 +28,7 @@ public class Popup_SelectCharacter : GameState
     public Popup_SelectCharacter Setup(StoryModel storyModel, int dialogId, List<CharacterData> characters, Action<CharacterData> callback)
     {
         story = storyModel;
+        UpdateViewTheme();
         callbackFunc = callback;
         // Stays disabled until a character is chosen, so OnConfirm always has a selection.
         confirmButton.interactable = false;

@@ -29,6 +29,7 @@ public class Popup_SetCharacterName : GameState
     public Popup_SetCharacterName Setup(ThemeInfo themeInfo, string text, string name, Action<string> callback)
     {
         theme = themeInfo;
+        UpdateViewTheme();
         callbackFunc = callback;
         // The dialog text is shown above the name field.
         dialogText.SetTextAndWrap(text, false, false);

@@ -109,12 +109,13 @@ public class Popup_VitrineInfo : GameState
         {
             Base.gameManager.network.GetBookImage(book.ImagePreviewUri, book.imageVersion, (response) =>
             {
+                // The popup may be destroyed before the download ends, so the loader is checked
+                // here and before each progress update.
+                if (!loader) return;
                 image.sprite = response;
                 loader.gameObject.SetActive(false);
             }, (progressValue) =>
             {
-                // The popup may be destroyed before the download ends, so the loader is checked
-                // before each progress update.
                 if (loader)
                     loader.Progress = progressValue;
             });
@@ -240,6 +241,8 @@ public class Popup_VitrineInfo : GameState
                         // progress.
                         Setup(book, info);
                     }
+                    else
+                        Base.gameManager.OpenPopup<Popup_ConfirmBox>().Setup(msg, false, (isok) => { });
                 });
             }
         });

@@ -20,7 +20,7 @@ public class ShopScrollRect : MonoBehaviour, IDragHandler, IPointerUpHandler
     {
         Vector2 localPoint;
         // Uses the enter camera when set, otherwise the press camera.
-        RectTransformUtility.ScreenPointToLocalPointInRectangle( content, eventData.delta, eventData.enterEventCamera ?? eventData.pressEventCamera, out localPoint );
+        RectTransformUtility.ScreenPointToLocalPointInRectangle( content, eventData.position, eventData.enterEventCamera ?? eventData.pressEventCamera, out localPoint );
     }
 
     public void OnPointerUp( PointerEventData eventData ) { }

@@ -149,8 +149,10 @@ public class State_BookView : GameState
         UpdateBackgroundAndMusic();
         // Google analytics value
         AnalyticsManager.Set(AParam.value_dialog_number, dialog.id);
-        // If is story end
-        if (dialog.IsEnd) TheEnd();
+        // Update params, before the end saves the progress
+        BookUtility.UpdateParametersFromDialog(story.chapterProgress, dialog);
+        // If is story end, the state leaves without showing the rewards
+        if (dialog.IsEnd) { TheEnd(); return; }
         else switch (dialog.Type)
             {
                 // Center dialog with character narator
@@ -166,8 +168,6 @@ public class State_BookView : GameState
                 // Name editing 
                 case DialogData.DialogType.SetName: SetName(); break;
             }
-        // Update params
-        BookUtility.UpdateParametersFromDialog(story.chapterProgress, dialog);
         // Rewards are applied to progress first, so the bar and reward popups show the new totals.
         UpdateParameterBar();
         // Displaying params

@@ -21,6 +21,7 @@ public class State_Login : GameState
 	public LocalText phoneDesc;
 	public Button resendButton;
 	public LocalText resendTimer;
+	private Coroutine countdown;
 
 	void Start()
 	{
@@ -76,10 +77,12 @@ public class State_Login : GameState
 
 				phoneDesc.SetFormatedText(phoneNumber);
 				// The countdown shows 1:59 down to 0:00, then enables resend.
-				StartCoroutine(CountForResend(120));
+				if (countdown != null) StopCoroutine(countdown);
+				countdown = StartCoroutine(CountForResend(120));
 			}
 			else
 			{
+				ButtonEx.SetInteractable(resendButton, true);
 				Base.gameManager.OpenPopup<Popup_ConfirmBox>().Setup(111200, false, null);
 			}
 		});
@@ -124,7 +127,7 @@ public class State_Login : GameState
 	public void OnResendCode()
 	{
 		// Resend is disabled at once. A successful send starts a new countdown, which enables it
-		// again.
+		// again; a failed one enables it at once.
 		ButtonEx.SetInteractable(resendButton, false);
 		OnSendPhone();
 	}

@@ -99,9 +99,9 @@ public class State_Vitrine : GameState, IBeginDragHandler, IDragHandler, IEndDra
 
     public void OnBeginDrag(PointerEventData eventData)
     {
-        // Vertical scroll range is content height minus view height, so content shorter than the
-        // view gives a negative upper clamp.
-        maxContentTop = content.rect.height - rectTransform.rect.height;
+        // Vertical scroll range is content height minus view height, and none when content is
+        // shorter than the view.
+        maxContentTop = Mathf.Max(0, content.rect.height - rectTransform.rect.height);
 
         // The first drag delta fixes the direction for the whole drag; the selected shelf is a
         // direct child of content under the pointer.

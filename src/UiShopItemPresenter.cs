@@ -35,7 +35,7 @@ public class UiShopItemPresenter : Base
     public UiShopItemPresenter Setup(ShopItemData itemData, Action<ShopItemData> onClick)
     {
         // Banner and subscription slots may have no item; the presenter then stays unset and
-        // OnClick passes a null item.
+        // OnClick does nothing.
         if (itemData == null)
         {
             return this; //ShopItems Can be null;
@@ -112,6 +112,7 @@ public class UiShopItemPresenter : Base
 
     public void OnClick()
     {
+        if (data == null) return;
         // Pack selection is logged before the purchase flow is started.
         AnalyticsManager.Set(AParam.value_pack_name, data.sku);
         AnalyticsManager.Send(AEvent.shop_select_pack);

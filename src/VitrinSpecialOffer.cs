@@ -56,6 +56,7 @@ public class VitrinSpecialOffer : Base
                 if (BookUtility.IsCurrnetTimeBetween(shopItem.discountStartTime, shopItem.discountEndTime))
                 {
                     var timeStamp = BookUtility.ComputeRemainedTime(shopItem.discountEndTime);
+                    timerLabel.gameObject.SetActive(true);
                     timerLabel.SetText(BookUtility.TimeToString(timeStamp));
                 }
                 else

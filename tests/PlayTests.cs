@@ -93,6 +93,12 @@ public class PlayTests
 			// Choices: an unmet requirement shows the shortfall, a paid one without the gems the low-currency popup, a met one goes on.
 			Next(h, progress);
 			h.Run(() => h.Find<DialogChoice>().content.GetComponentsInChildren<ChoiceItem>().Length == 4);
+			// Shown again before its choices are all in, the dialog lists one set of them.
+			var choices = h.Find<DialogChoice>();
+			choices.UpdateData(view.Data.GetDialog(progress.dialogId), view);
+			choices.UpdateData(view.Data.GetDialog(progress.dialogId), view);
+			h.Wait(3);
+			Assert.Equal(4, choices.content.GetComponentsInChildren<ChoiceItem>().Length);
 			Assert.Equal("۵", h.Find<DialogChoice>().content.GetComponentsInChildren<ChoiceItem>()[1].choiceRequirementValue.text);
 			h.Do("tap ChoiceItem#3.OnSelect");
 			Assert.Equal("هوش 1", Opened<Popup_InsufficientResource>(h).paramValue.target.text);
@@ -145,6 +151,13 @@ public class PlayTests
 
 			var body = Opened<Popup_EditCharacter>(h);
 			Assert.False(body.priceLabel.parentRectTransform.gameObject.activeSelf);
+			// Shown again with the same parts, the preview keeps one set of them.
+			body.UpdatePreview();
+			h.Wait(0.5f);
+			var parts = body.preview.GetComponentsInChildren<CharacterItem>().Length;
+			body.UpdatePreview();
+			h.Wait(0.5f);
+			Assert.Equal(parts, body.preview.GetComponentsInChildren<CharacterItem>().Length);
 			h.Do("tap Popup_EditCharacter.OnChange 1");
 			Assert.Equal("3", body.priceLabel.target.text);
 			Assert.True(body.priceLabel.parentRectTransform.gameObject.activeSelf);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Book;
 using TelreTro;
@@ -149,6 +150,20 @@ public class ShelfTests
 			h.Run(() => h.game.CurrentPopup is Popup_Shop && Popup_Shop.startTabIndex == 0);
 			Assert.False(h.ServerProfile().IsChapterPurchased(201));
 			h.game.ClosePopup(true);
+
+			// A chapter whose music bundle fails to download still arrives.
+			var music = Path.Combine(System.AppContext.BaseDirectory, "data", "bundles", "music.json");
+			File.Move(music, music + ".gone");
+			ChapterData loaded = null;
+			try
+			{
+				h.game.network.BuyChapter(101, (bought, msg) => h.game.network.GetChapterData(string.Empty, 0, 6, 101, x => loaded = x));
+				h.Run(() => loaded != null);
+			}
+			finally
+			{
+				File.Move(music + ".gone", music);
+			}
 
 			var view = Read(h, 1, 102);
 			Assert.Equal(102, view.Data.chapterInfo.id);

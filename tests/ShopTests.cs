@@ -34,6 +34,16 @@ public class ShopTests
 			Assert.Contains("[Store] buy Bazaar Consumable gem_200: not paid", h.Log());
 			Assert.IsType<Popup_Shop>(h.game.CurrentPopup);
 			Assert.Equal(20, h.ServerProfile().Gems);
+
+			// With no special offer, a tap on the empty banner does nothing.
+			h.game.shopModel.Setup(h.game.shopModel.shopItems.FindAll(x => !x.IsSpecialOffer));
+			h.game.ClosePopup(true);
+			h.Run(() => h.Find<Popup_Shop>() == null);
+			h.Do("tap State_Vitrine.OnGemLabelClick");
+			h.Run(() => h.Find<Popup_Shop>() != null);
+			h.Find<Popup_Shop>().keyBaner.OnClick();
+			h.Wait(0.5f);
+			Assert.IsType<Popup_Shop>(h.game.CurrentPopup);
 		}
 	}
 
@@ -331,6 +341,12 @@ public class ShopRuleTests
 			h.game.profile.subscription = true;
 			h.Wait(0.2f);
 			Assert.False(card.gameObject.activeSelf);
+
+			// Back in its window, the offer shows its countdown again.
+			(offer.discountStartTime, offer.discountEndTime) = (now - 60, now + 3600);
+			card.gameObject.SetActive(true);
+			h.Wait(0.2f);
+			Assert.True(card.timerLabel.gameObject.activeSelf);
 		}
 	}
 

@@ -162,7 +162,8 @@ public class SystemRuleTests
 		using (var h = new Harness().ToShelf())
 		{
 			Adjust.Tracked.Clear();
-			Assert.Equal("a70bbf", Send(AEvent.app_open).eventToken);
+			var open = Send(AEvent.app_open);
+			Assert.Equal(("a70bbf", "session_start", "app_open"), (open.eventToken, open.partnerParameters["general_name"], open.partnerParameters["activity_name"]));
 			Assert.Single(Adjust.Tracked);
 
 			AnalyticsManager.SetPrice(AParam.price, 49900);
@@ -280,6 +281,15 @@ public class SystemRuleTests
 			h.Run(() => answered);
 			Assert.Empty(news);
 			Assert.DoesNotContain("login-username", h.Log().Substring(mark));
+
+			// A wrong password is kept out of the error report, and a re-login with it ends in the denied reply.
+			network.Login("editor", "guess-123", (msg, profile) => login = msg);
+			h.Run(() => login == "invalid_user");
+			Assert.DoesNotContain("guess-123", AnalyticsManager.data[AParam.value_error]);
+			answered = false;
+			network.GetBooks(list => { books = list; answered = true; });
+			h.Run(() => answered);
+			Assert.Empty(books);
 		}
 	}
 }

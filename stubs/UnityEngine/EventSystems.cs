@@ -15,6 +15,8 @@ namespace UnityEngine.EventSystems
 
 		public Vector2 delta { get; set; }
 
+		public Vector2 position { get; set; }
+
 		public Camera enterEventCamera { get { return null; } }
 
 		public Camera pressEventCamera { get { return null; } }

@@ -118,5 +118,7 @@ namespace UnityEngine
 		public static float Abs(float f) { return Math.Abs(f); }
 
 		public static int Abs(int value) { return Math.Abs(value); }
+
+		public static float Max(float a, float b) { return Math.Max(a, b); }
 	}
 }
