@@ -84,7 +84,7 @@ public class Character : Base
         }
         else
         {
-            if (body) Destroy(body.gameObject);
+            Clear();
             body = bodyPrefab.Clone<CharacterItem>();
             face = facePrefab.Clone<CharacterItem>();
             hair = hairPrefab.Clone<CharacterItem>();
