@@ -346,8 +346,7 @@ public class Network : Base
 	}
 	public void AdCheck(VideoAdConfig.Provider provider, Action<bool, string> callback)
 	{
-		var post = new PostVideoAdVisited() { adProviderId = (int)provider };
-		string postJson = JsonUtility.ToJson(post);
+		string postJson = JsonUtility.ToJson(new PostVideoAdVisited() { adProviderId = (int)provider });
 		DownloadData<bool>(address + "ad/check", MonoEx.GetBytes(postJson), null, (res) =>
 		{
 			if (res != null)
@@ -362,8 +361,7 @@ public class Network : Base
 	}
 	public void AdVisited(VideoAdConfig.Provider provider, Action<WalletTransaction> callback)
 	{
-		var post = new PostVideoAdVisited() { adProviderId = (int)provider };
-		string postJson = JsonUtility.ToJson(post);
+		string postJson = JsonUtility.ToJson(new PostVideoAdVisited() { adProviderId = (int)provider });
 		DownloadData<WalletTransaction>(address + "ad/visit", MonoEx.GetBytes(postJson), null, (res) =>
 		{
 			if (res != null && res.data != null)
