@@ -244,10 +244,10 @@ public class Network : Base
 				if (chapterData.id == 0) chapterData.id = chapterId;
 
 				// The theme bundle is loaded together with the chapter's own bundles.
-				var bundlez = new List<int>(chapterData.bundles);
-				bundlez.Add(themeId);
+				var bundleIds = new List<int>(chapterData.bundles);
+				bundleIds.Add(themeId);
 
-				StartCoroutine(GetAssetBundles(bundlez, () => { callback.Invoke(chapterData); }));
+				StartCoroutine(GetAssetBundles(bundleIds, () => { callback.Invoke(chapterData); }));
 			});
 	}
 	/// <summary>
