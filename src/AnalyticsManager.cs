@@ -258,16 +258,16 @@ public class AnalyticsManager : Base
     {
         // The choice of app token must follow the same market test as the event tables in Send.
         // Mixing them sends events to the wrong app.
-        string addjustToken = gameManager.network.market == Network.Market.Bazaar ? "YOUR_ADJUST_APP_TOKEN_BAZAAR" : "YOUR_ADJUST_APP_TOKEN";
-        Debug.Log("Initializing Adjust width token: " + addjustToken);
+        string adjustToken = gameManager.network.market == Network.Market.Bazaar ? "YOUR_ADJUST_APP_TOKEN_BAZAAR" : "YOUR_ADJUST_APP_TOKEN";
+        Debug.Log("Initializing Adjust width token: " + adjustToken);
 
-        AdjustConfig addjustEvent= new AdjustConfig(addjustToken, AdjustEnvironment.Production);
-        addjustEvent.setLogLevel(AdjustLogLevel.Info);
+        AdjustConfig adjustConfig = new AdjustConfig(adjustToken, AdjustEnvironment.Production);
+        adjustConfig.setLogLevel(AdjustLogLevel.Info);
         // With buffering off, each tracked event is sent right away instead of being batched.
-        addjustEvent.setEventBufferingEnabled(false);
-        addjustEvent.setSendInBackground(true);
-        addjustEvent.setLaunchDeferredDeeplink(true);
-        Adjust.start(addjustEvent);
+        adjustConfig.setEventBufferingEnabled(false);
+        adjustConfig.setSendInBackground(true);
+        adjustConfig.setLaunchDeferredDeeplink(true);
+        Adjust.start(adjustConfig);
         // This runs after start so tracking is switched on even if an earlier state had disabled
         // the SDK.
         Adjust.setEnabled(true);
@@ -359,8 +359,8 @@ public class AnalyticsManager : Base
             // The store decides which token table is used. An event missing from the chosen table
             // makes the indexer throw, and the empty catch below then drops the event without a
             // trace.
-            string addjustToken = gameManager.network.market == Network.Market.Bazaar ? token_cb[aevent] : token_gp_cb[aevent];
-            AdjustEvent anEvent = new AdjustEvent(addjustToken);
+            string adjustToken = gameManager.network.market == Network.Market.Bazaar ? token_cb[aevent] : token_gp_cb[aevent];
+            AdjustEvent anEvent = new AdjustEvent(adjustToken);
 
             switch (aevent)
             {
