@@ -345,7 +345,7 @@ public class AnalyticsManager : Base
     public static void SetPrice(AParam key, float value)
     {
         revenue = value / 10000;
-        data[key] = revenue.ToString(); ;
+        data[key] = revenue.ToString();
     }
 
     public static void Send(AEvent aevent)
