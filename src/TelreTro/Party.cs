@@ -1,13 +1,4 @@
-using System.Net.Security;
-using System.Diagnostics;
-using System.Security.Cryptography;
-using System.Security.Cryptography.X509Certificates;
 using UnityEngine;
-using UI = UnityEngine.UI;
-using Net = System.Net;
-using Tasks = System.Threading.Tasks;
-using Crypto = System.Security.Cryptography;
-using Debug = UnityEngine.Debug;
 
 namespace TelreTro
 {
