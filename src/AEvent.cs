@@ -1,5 +1,4 @@
 using UnityEngine;
-using DEBUG = UnityEngine.Debug;
 
 /// <summary>
 /// لطفا از مقایر عددی در این فهرست استفاده نشود چون قبلا مشخص شده است و تغییرب

@@ -1,7 +1,4 @@
-using System.Diagnostics;
-using com.adjust.sdk;
 using UnityEngine;
-using DEBUG = UnityEngine.Debug;
 
 /// <summary>
 /// لطفا از مقایر عددی در این فهرست استفاده نشود چون قبلا مشخص شده است و تغییرب

@@ -1,7 +1,4 @@
-using System;
 using UnityEngine;
-using CS = System;
-using Object = UnityEngine.Object;
 
 namespace TapsellSimpleJSON { 
 	/// <summary>
