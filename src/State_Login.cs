@@ -40,7 +40,7 @@ public class State_Login : GameState
 		AnalyticsManager.SetPrice(AParam.price, Base.gameManager.shopModel.VasItem.finalPrice);
 		AnalyticsManager.SetPrice(AParam.revenue, Base.gameManager.shopModel.VasItem.finalPrice);
 		AnalyticsManager.Set(AParam.sku_name, "hamrahvas");
-		AnalyticsManager.Set(AParam.detail, 8);
+		AnalyticsManager.Set(AParam.detail, (int)Network.Market.HamrahVas);
 	}
 
 	public void OnSendPhone()
