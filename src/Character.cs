@@ -62,7 +62,7 @@ public class Character : Base
         }
         else if (face && face.id != facePrefab.id)
         {
-            var temp = face.transform;
+            var oldFace = face.transform;
             face = facePrefab.Clone<CharacterItem>();
             hair = hairPrefab.Clone<CharacterItem>();
             if (face && body) face.transform.SetParent(body.joint, false);
@@ -70,10 +70,10 @@ public class Character : Base
             face.transform.SetAsFirstSibling();
             // The old face is put under the new one and fades out, while its children, the old
             // hair, are removed at once.
-            temp.SetParent(face.transform);
-            temp.SetAsFirstSibling();
-            temp.RemoveChildren();
-            StartCoroutine(RemoveItem(temp.gameObject));
+            oldFace.SetParent(face.transform);
+            oldFace.SetAsFirstSibling();
+            oldFace.RemoveChildren();
+            StartCoroutine(RemoveItem(oldFace.gameObject));
         }
         else if (hair && hair.id != hairPrefab.id)
         {
