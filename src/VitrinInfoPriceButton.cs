@@ -22,7 +22,7 @@ public class VitrinInfoPriceButton : MonoBehaviour
 	/// So priceButtons needs at least four entries. A negative price matches no variant and hides
 	/// all four.
 	/// </summary>
-	public VitrinInfoPriceButton Setup(int keyPrice, int gemPrice, string caption, bool intractable)
+	public VitrinInfoPriceButton Setup(int keyPrice, int gemPrice, string caption, bool interactable)
 	{
 	    priceButtons[0].gameObject.SetActive(keyPrice == 0 && gemPrice == 0);
         priceButtons[1].gameObject.SetActive(keyPrice > 0 && gemPrice == 0);
@@ -31,7 +31,7 @@ public class VitrinInfoPriceButton : MonoBehaviour
 
 	    foreach (var item in priceButtons)
 	    {
-	        item.button.interactable = intractable;
+	        item.button.interactable = interactable;
             item.caption.SetText(caption);
 	        // Price labels are optional per variant. Only the ones present get the number.
 	        if (item.keyPriceLabel != null)
