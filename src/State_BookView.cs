@@ -621,9 +621,9 @@ public class State_BookView : GameState
     /// <summary>
     /// Calls the callback right away, so every caller goes on at once.
     /// </summary>
-    void ShowInterstitialAdd(VideoAdManager.AdType adType, System.Action callabck)
+    void ShowInterstitialAdd(VideoAdManager.AdType adType, System.Action callback)
     {
-        callabck();
+        callback();
     }
     #endregion
 }
