@@ -19,7 +19,7 @@ public class ParameterBarItem : Base
     /// Only UpdateData sets this; before the first call it is zero.
     /// </summary>
     public int value { get; private set; }  // Current parametr value
-    private ChapterProgress pregress;       // Story progress
+    private ChapterProgress progress;       // Story progress
     private Action<ParameterBarItem> callbackFunc;// Callback after item selected
     #endregion
 
@@ -34,7 +34,7 @@ public class ParameterBarItem : Base
     public ParameterBarItem Setup(ParameterInfo paramInfo, ChapterProgress chProgress, Action<ParameterBarItem> callback)
     {
         data = paramInfo;
-        pregress = chProgress;
+        progress = chProgress;
         callbackFunc = callback;
         // A missing icon asset leaves the sprite null rather than failing.
         AssetItem icon = BookUtility.GetAssetItem(data.icon, AssetTypes.Icon);
@@ -54,9 +54,9 @@ public class ParameterBarItem : Base
         {
             // Reads from the shared progress object, so calling this again after rewards shows the
             // new totals.
-            case 1: value = pregress.param1; break;
-            case 2: value = pregress.param2; break;
-            case 3: value = pregress.param3; break;
+            case 1: value = progress.param1; break;
+            case 2: value = progress.param2; break;
+            case 3: value = progress.param3; break;
         }
         paramValue.SetText(value.ToString());
         return this;
