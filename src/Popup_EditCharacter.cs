@@ -71,7 +71,7 @@ public class Popup_EditCharacter : GameState
 				break;
 		}
 
-		Debug.Log(("SKU: " + current.Sku));
+		Debug.Log("SKU: " + current.Sku);
 		int price = story.GetItemPrice(current.Sku);
 
 		if (price > 0)
