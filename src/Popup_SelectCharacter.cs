@@ -38,8 +38,7 @@ public class Popup_SelectCharacter : GameState
             character.Sku = story.GetItemSku(AssetTypes.Character, character.assetId, dialogId, character.id);
             Debug.Log("SKU: " + character.Sku);
             // Instantiate and setup character prefab
-            SelectCharacterItem itemObj = prefab.Clone<SelectCharacterItem>(content);
-            SelectCharacterItem script = itemObj.Setup(character, story.GetItemPrice(character.Sku), (response)=>
+            SelectCharacterItem script = prefab.Clone<SelectCharacterItem>(content).Setup(character, story.GetItemPrice(character.Sku), (response)=>
             {
                 // Only one item stays highlighted: the old one goes gray before the new one turns
                 // white.
