@@ -35,10 +35,10 @@ public class Popup_RateChapter : GameState
                 playerComment.text = userComment.comment;
             }
         });
-        var progres = BookManager.profile.GetChapterProgress(data.chapterInfo.id);
+        var progress = BookManager.profile.GetChapterProgress(data.chapterInfo.id);
         // A chapter never rated shows zero stars, and OnSend refuses to send until a star is
         // picked.
-        SetRate(progres != null ? progres.rate : 0);
+        SetRate(progress != null ? progress.rate : 0);
         return this;
     }
 
