@@ -21,9 +21,6 @@ public class Popup_Shop : GameState
 
     IEnumerator Start()
     {
-        // Compared against the profile flag below, so the unsubscribe entry shows only for
-        // subscribed players.
-        var supportSubscription = true;
         var gemList = gameManager.shopModel.GetGemItemsForShop();
         var keyList = gameManager.shopModel.GetKeyItemsForShop();
 
@@ -49,7 +46,7 @@ public class Popup_Shop : GameState
         subscription.Setup(gameManager.shopModel.SubscriptionItem, OnSubscribe);
         unsubscription.Setup(gameManager.shopModel.SubscriptionItem, OnSubscribe);
         subscription.gameObject.SetActive(gameManager.shopModel.SubscriptionItem != null && !gameManager.profile.subscription);
-        unsubscription.gameObject.SetActive(gameManager.shopModel.SubscriptionItem != null && gameManager.profile.subscription == supportSubscription);
+        unsubscription.gameObject.SetActive(gameManager.shopModel.SubscriptionItem != null && gameManager.profile.subscription);
 
         gemBaner.Setup(gameManager.shopModel.SpecialOfferGemsForShop, OnBannerClick);
         keyBaner.Setup(gameManager.shopModel.SpecialOfferKeysForShop, OnBannerClick);
