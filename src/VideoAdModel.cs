@@ -43,10 +43,9 @@ public class VideoAdModel
 			{
 				return 0;
 			}
-			VideoAdData data = playerData;
 			// Seconds left before the first config's delay is over; negative once it has passed.
 			// With delayTime 60 and a last ad 45 seconds ago this gives 15.
-			return configs[0].delayTime - (int)(DateTime.Now - DateTime.FromBinary(data.lastTime)).TotalSeconds;
+			return configs[0].delayTime - (int)(DateTime.Now - DateTime.FromBinary(playerData.lastTime)).TotalSeconds;
 		}
 	}
 
@@ -103,76 +102,76 @@ public class VideoAdModel
 					// Ratios act as consecutive bands of today's count. With ratios 2 and 3,
 					// counts 0 to 1 pick the first config, 2 to 4 the second, and 5 or more get
 					// null.
-					int num9 = 0;
-					foreach (VideoAdConfig config5 in configs)
+					int ratioSum = 0;
+					foreach (VideoAdConfig config in configs)
 					{
-						num9 += config5.unlockChapterRatio;
-						if (data.openChaperCount < num9)
+						ratioSum += config.unlockChapterRatio;
+						if (data.openChaperCount < ratioSum)
 						{
-							return config5;
+							return config;
 						}
 					}
 					break;
 				}
 			case AdReason.OpenCharacter:
 				{
-					int num3 = 0;
-					foreach (VideoAdConfig config2 in configs)
+					int ratioSum = 0;
+					foreach (VideoAdConfig config in configs)
 					{
-						num3 += config2.unlockCharacterRatio;
-						if (data.openCharacterCount < num3)
+						ratioSum += config.unlockCharacterRatio;
+						if (data.openCharacterCount < ratioSum)
 						{
-							return config2;
+							return config;
 						}
 					}
 					break;
 				}
 			case AdReason.OpenDress:
 				{
-					int num4 = 0;
-					foreach (VideoAdConfig config3 in configs)
+					int ratioSum = 0;
+					foreach (VideoAdConfig config in configs)
 					{
-						num4 += config3.unlockDressRatio;
-						if (data.openDressCount < num4)
+						ratioSum += config.unlockDressRatio;
+						if (data.openDressCount < ratioSum)
 						{
-							return config3;
+							return config;
 						}
 					}
 					break;
 				}
 			case AdReason.OpenHair:
 				{
-					int num5 = 0;
-					foreach (VideoAdConfig config4 in configs)
+					int ratioSum = 0;
+					foreach (VideoAdConfig config in configs)
 					{
-						num5 += config4.unlockHairRatio;
-						if (data.openHairCount < num5)
+						ratioSum += config.unlockHairRatio;
+						if (data.openHairCount < ratioSum)
 						{
-							return config4;
+							return config;
 						}
 					}
 					break;
 				}
 			case AdReason.OpenChoice:
 				{
-					int num7 = 0;
-					foreach (VideoAdConfig config6 in configs)
+					int ratioSum = 0;
+					foreach (VideoAdConfig config in configs)
 					{
-						num7 += config6.unlockChoiceRatio;
-						if (data.openChoiceCount < num7)
+						ratioSum += config.unlockChoiceRatio;
+						if (data.openChoiceCount < ratioSum)
 						{
-							return config6;
+							return config;
 						}
 					}
 					break;
 				}
 			case AdReason.DoubleReward:
 				{
-					int num2 = 0;
+					int ratioSum = 0;
 					foreach (VideoAdConfig config in configs)
 					{
-						num2 += config.unlockDoubleRewardRatio;
-						if (data.doubleRewardCount < num2)
+						ratioSum += config.unlockDoubleRewardRatio;
+						if (data.doubleRewardCount < ratioSum)
 						{
 							return config;
 						}
