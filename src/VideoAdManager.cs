@@ -85,7 +85,7 @@ public class VideoAdManager : Base
 			// rewarded.
 			if (ad == null || ad.type == AdType.NativeBanner)
 			{
-				callback(arg1: false, arg2: false);
+				callback(false, false);
 				return;
 			}
 			Tapsell.requestAd(ad.zone, false, delegate(TapsellAd result)
@@ -96,7 +96,7 @@ public class VideoAdManager : Base
 				{
 					// First flag means an ad was shown; the second is true only when the ad was
 					// both completed and rewarded.
-					callback(arg1: true, reward.completed && reward.rewarded);
+					callback(true, reward.completed && reward.rewarded);
 				});
 				TapsellShowOptions options = new TapsellShowOptions
 				{
@@ -108,16 +108,16 @@ public class VideoAdManager : Base
 				Tapsell.showAd(result, options);
 			}, delegate(string error)
 			{
-				callback(arg1: false, arg2: false);
+				callback(false, false);
 			}, delegate(TapsellError error)
 			{
-				callback(arg1: false, arg2: false);
+				callback(false, false);
 			}, delegate(string error)
 			{
-				callback(arg1: false, arg2: false);
+				callback(false, false);
 			}, delegate(TapsellAd expired)
 			{
-				callback(arg1: false, arg2: false);
+				callback(false, false);
 			});
 		}
 	}
@@ -186,7 +186,7 @@ public class VideoAdManager : Base
 	{
 		if (provider < 1)
 		{
-			callback(obj: true);
+			callback(true);
 		}
 		else
 		{
