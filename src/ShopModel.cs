@@ -36,11 +36,11 @@ public class ShopModel
 
 
         // With several subscription or VAS items, the one with the highest final price is kept.
-        var p1 = shopItems.FindAll(x => x.IsSubscription);
-        SubscriptionItem = MonoEx.FindMax(p1, (x) => x.finalPrice);
+        var subscriptionItems = shopItems.FindAll(x => x.IsSubscription);
+        SubscriptionItem = MonoEx.FindMax(subscriptionItems, (x) => x.finalPrice);
 
-        var p2 = shopItems.FindAll(x => x.IsVas);
-        VasItem = MonoEx.FindMax(p2, (x) => x.finalPrice);
+        var vasItems = shopItems.FindAll(x => x.IsVas);
+        VasItem = MonoEx.FindMax(vasItems, (x) => x.finalPrice);
 
         return this;
     }
@@ -54,10 +54,10 @@ public class ShopModel
     }
     public List<ShopItemData> GetKeyItemsForShop()
     {
-        var gemItems = shopItems.FindAll(x => x.IsKeyPackage && x.CanDisplayInShop);
-        gemItems.Sort((x, y) => x.TotalKey.CompareTo(y.TotalKey));
+        var keyItems = shopItems.FindAll(x => x.IsKeyPackage && x.CanDisplayInShop);
+        keyItems.Sort((x, y) => x.TotalKey.CompareTo(y.TotalKey));
 
-        return gemItems;
+        return keyItems;
     }
     public List<ShopItemData> GetSubscriptionItems()
     {
