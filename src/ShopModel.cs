@@ -71,16 +71,12 @@ public class ShopModel
     public ShopItemData BestOfferForUnlockBookByKey(int reqKey)
     {
         var easyOffers = shopItems.FindAll(x => x.CanDisplayInLowCurrency && x.IsSpecialOffer == false && x.TotalKey >= reqKey);
-        var cheapestOffer = MonoEx.FindMin(easyOffers, x => x.TotalKey);
-
-        return cheapestOffer;
+        return MonoEx.FindMin(easyOffers, x => x.TotalKey);
     }
     public ShopItemData BestOfferForUnlockBookByGem(int reqGem)
     {
         var easyOffers = shopItems.FindAll(x => x.CanDisplayInLowCurrency && x.IsSpecialOffer == false && x.TotalGem >= reqGem);
-        var cheapestOffer = MonoEx.FindMin(easyOffers, x => x.TotalGem);
-
-        return cheapestOffer;
+        return MonoEx.FindMin(easyOffers, x => x.TotalGem);
     }
 
     public delegate bool OnPurchased(bool success, string msg);
