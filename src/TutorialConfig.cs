@@ -74,7 +74,7 @@ public class TutorialConfig : ScriptableObject
 	/// </summary>
 	public bool Seen
 	{
-		get { return PlayerPrefsEx.GetInt(name + ".Seen", 0) == 1 ? true : false; }
+		get { return PlayerPrefsEx.GetInt(name + ".Seen", 0) == 1; }
 		set { PlayerPrefsEx.SetInt(name + ".Seen", value ? 1 : 0); }
 	}
 }
