@@ -19,7 +19,7 @@ public class ThemeHandler : MonoBehaviour
     void Start()
     {
         ApplyFont();
-        ApplyIamge();
+        ApplyImage();
     }
 
     private void ApplyFont()
@@ -58,7 +58,7 @@ public class ThemeHandler : MonoBehaviour
         }
     }
 
-    private void ApplyIamge()
+    private void ApplyImage()
     {
         if (targetImage == null)
         {
