@@ -5,7 +5,7 @@ using Book;
 using TelreTro;
 using Xunit;
 
-/// <summary>Jobs 9-11 and 18-23: comments, rating, reports, profile, settings, news, tutorials, native banner.</summary>
+/// <summary>Comments, rating, reports, profile, settings, news, tutorials, native banner.</summary>
 public class SocialTests
 {
 	/// <summary>The shelf of a new player with the intro and news turned off and the daily reward and nickname prompt dismissed.</summary>
@@ -248,7 +248,7 @@ public class SocialTests
 	}
 }
 
-/// <summary>The rules those jobs rest on.</summary>
+/// <summary>The rules those features rest on.</summary>
 public class SocialRuleTests
 {
 	[Fact]

@@ -14,7 +14,7 @@ namespace TelreTro
 		public List<AssetItem> prefabs = new List<AssetItem>();
 
 		/// <summary>
-		/// Loads the bundle as it comes: no decryption (see DEVELOPERS.md). A bundle loaded again replaces
+		/// Loads the bundle as it comes, with no decryption. A bundle loaded again replaces
 		/// the one with its id.
 		/// </summary>
 		public static void LoadEncrypted(int id, byte[] bytes)

@@ -1,4 +1,4 @@
-// Stand-in for the Unity player: runs the frames in real time and takes typed lines (DESIGN.md section 6).
+// Stand-in for the Unity player: runs the frames in real time and takes typed lines.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
