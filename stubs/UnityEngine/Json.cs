@@ -25,7 +25,7 @@ namespace UnityEngine
 		{
 			if (string.IsNullOrEmpty(json)) return default(T);
 			if (typeof(T).IsAbstract || typeof(Object).IsAssignableFrom(typeof(T))) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + typeof(T).Name + ".'");
-			var obj = Ser.Create(typeof(T));
+			var obj = Serialization.Create(typeof(T));
 			FromJsonOverwrite(json, obj);
 			return (T)obj;
 		}
@@ -52,7 +52,7 @@ namespace UnityEngine
 	}
 
 	// Which fields Unity serializes, and helpers to build lists and instances of serializable types.
-	internal static class Ser
+	internal static class Serialization
 	{
 		static readonly Dictionary<Type, FieldInfo[]> cache = new Dictionary<Type, FieldInfo[]>();
 
@@ -122,7 +122,7 @@ namespace UnityEngine
 		{
 			sb.Append('{');
 			bool first = true;
-			foreach (var f in Ser.Fields(type))
+			foreach (var f in Serialization.Fields(type))
 			{
 				if (!first) sb.Append(',');
 				first = false;
@@ -148,7 +148,7 @@ namespace UnityEngine
 			else if (t == typeof(double)) sb.Append(((double)v).ToString("R", ci));
 			else if (t == typeof(char)) sb.Append((int)(char)v);
 			else if (t.IsPrimitive) sb.Append(Convert.ToString(v, ci));
-			else if (Ser.ElementType(t) is Type et)
+			else if (Serialization.ElementType(t) is Type et)
 			{
 				sb.Append('[');
 				var list = v as IList;
@@ -161,7 +161,7 @@ namespace UnityEngine
 				sb.Append(']');
 			}
 			else if (depth > MaxDepth) sb.Append("{}");
-			else WriteObject(sb, v ?? Ser.Create(t), t, depth);
+			else WriteObject(sb, v ?? Serialization.Create(t), t, depth);
 		}
 
 		static void Quote(StringBuilder sb, string s)
@@ -187,7 +187,7 @@ namespace UnityEngine
 
 		internal static void ReadObject(JsonElement e, object target, int depth)
 		{
-			var fields = Ser.Fields(target.GetType());
+			var fields = Serialization.Fields(target.GetType());
 			foreach (var p in e.EnumerateObject())
 			{
 				var f = fields.FirstOrDefault(x => x.Name == p.Name);
@@ -197,15 +197,15 @@ namespace UnityEngine
 			foreach (var f in fields)
 			{
 				if (f.GetValue(target) != null || f.FieldType.IsValueType) continue;
-				var et = Ser.ElementType(f.FieldType);
-				if (et != null) f.SetValue(target, Ser.NewList(f.FieldType, et, 0));
-				else if (Ser.IsSerializableClass(f.FieldType) && depth < MaxDepth) f.SetValue(target, Fresh(f.FieldType, depth + 1));
+				var et = Serialization.ElementType(f.FieldType);
+				if (et != null) f.SetValue(target, Serialization.NewList(f.FieldType, et, 0));
+				else if (Serialization.IsSerializableClass(f.FieldType) && depth < MaxDepth) f.SetValue(target, Fresh(f.FieldType, depth + 1));
 			}
 		}
 
 		static object Fresh(Type t, int depth)
 		{
-			var o = Ser.Create(t);
+			var o = Serialization.Create(t);
 			using (var doc = JsonDocument.Parse("{}")) ReadObject(doc.RootElement, o, depth);
 			return o;
 		}
@@ -245,17 +245,17 @@ namespace UnityEngine
 					return current;
 				}
 			}
-			var et = Ser.ElementType(t);
+			var et = Serialization.ElementType(t);
 			if (et != null)
 			{
-				if (k != JsonValueKind.Array) return k == JsonValueKind.Null ? Ser.NewList(t, et, 0) : current;
+				if (k != JsonValueKind.Array) return k == JsonValueKind.Null ? Serialization.NewList(t, et, 0) : current;
 				var items = e.EnumerateArray().ToList();
-				var list = Ser.NewList(t, et, items.Count);
+				var list = Serialization.NewList(t, et, items.Count);
 				for (int i = 0; i < items.Count; i++) list[i] = ReadValue(items[i], et, null, depth + 1);
 				return list;
 			}
 			if (depth > MaxDepth) return current;
-			var target = current ?? Ser.Create(t);
+			var target = current ?? Serialization.Create(t);
 			if (k == JsonValueKind.Object) ReadObject(e, target, depth);
 			return target;
 		}

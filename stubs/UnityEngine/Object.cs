@@ -65,7 +65,7 @@ namespace UnityEngine
 			var clone = CopyObjects(original, map, live);
 			foreach (var pair in map)
 				if (pair.Key is Component src)
-					foreach (var f in Ser.Fields(src.GetType())) f.SetValue(pair.Value, CopyValue(f.GetValue(src), f.FieldType, map, 0));
+					foreach (var f in Serialization.Fields(src.GetType())) f.SetValue(pair.Value, CopyValue(f.GetValue(src), f.FieldType, map, 0));
 			clone.name = original.name + "(Clone)";
 			if (parent != null)
 			{
@@ -102,18 +102,18 @@ namespace UnityEngine
 			if (t == typeof(string)) return v ?? "";
 			if (t.IsValueType) return v;
 			if (depth > 10) return null;
-			var et = Ser.ElementType(t);
+			var et = Serialization.ElementType(t);
 			if (et != null)
 			{
 				var src = v as IList;
 				var n = src == null ? 0 : src.Count;
-				var list = Ser.NewList(t, et, n);
+				var list = Serialization.NewList(t, et, n);
 				for (int i = 0; i < n; i++) list[i] = CopyValue(src[i], et, map, depth + 1);
 				return list;
 			}
-			var copy = Ser.Create(t);
+			var copy = Serialization.Create(t);
 			if (v != null)
-				foreach (var f in Ser.Fields(t))
+				foreach (var f in Serialization.Fields(t))
 					f.SetValue(copy, CopyValue(f.GetValue(v), f.FieldType, map, depth + 1));
 			return copy;
 		}

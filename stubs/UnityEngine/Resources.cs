@@ -74,24 +74,24 @@ namespace UnityEngine
 		// Fills the null Object references, empty lists and null serializable classes of target (children go under host).
 		internal static void Fill(object target, GameObject host, int depth, int classDepth)
 		{
-			foreach (var f in Ser.Fields(target.GetType()))
+			foreach (var f in Serialization.Fields(target.GetType()))
 			{
 				var ft = f.FieldType;
 				var v = f.GetValue(target);
 				var name = f.Name.StartsWith("m_") ? f.Name.Substring(2) : f.Name;
 				bool template = f.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
-				var et = Ser.ElementType(ft);
+				var et = Serialization.ElementType(ft);
 				if (et != null)
 				{
 					var list = v as IList;
 					if ((list == null || list.Count == 0) && Fillable(et))
 					{
-						list = Ser.NewList(ft, et, ListSize);
+						list = Serialization.NewList(ft, et, ListSize);
 						for (int i = 0; i < ListSize; i++) list[i] = Make(et, name + "_" + i, host, template, depth, classDepth);
 						f.SetValue(target, list);
 					}
-					else if (list == null) f.SetValue(target, Ser.NewList(ft, et, 0));
-					else if (Ser.IsSerializableClass(et) && !et.IsValueType && classDepth < MaxClassDepth)
+					else if (list == null) f.SetValue(target, Serialization.NewList(ft, et, 0));
+					else if (Serialization.IsSerializableClass(et) && !et.IsValueType && classDepth < MaxClassDepth)
 						foreach (var item in list) if (item != null) Fill(item, host, depth, classDepth + 1);
 				}
 				else if (typeof(Object).IsAssignableFrom(ft))
@@ -102,7 +102,7 @@ namespace UnityEngine
 				{
 					if (v == null) f.SetValue(target, "");
 				}
-				else if (Ser.IsSerializableClass(ft) && !ft.IsValueType)
+				else if (Serialization.IsSerializableClass(ft) && !ft.IsValueType)
 				{
 					if (v == null) f.SetValue(target, Make(ft, name, host, template, depth, classDepth));
 					else if (classDepth < MaxClassDepth) Fill(v, host, depth, classDepth + 1);
@@ -112,7 +112,7 @@ namespace UnityEngine
 
 		static bool Fillable(Type t)
 		{
-			return t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) || assetTypes.Contains(t) || (Ser.IsSerializableClass(t) && !t.IsValueType);
+			return t == typeof(GameObject) || (typeof(Component).IsAssignableFrom(t) && !t.IsAbstract) || assetTypes.Contains(t) || (Serialization.IsSerializableClass(t) && !t.IsValueType);
 		}
 
 		static object Make(Type t, string name, GameObject host, bool template, int depth, int classDepth)
@@ -134,9 +134,9 @@ namespace UnityEngine
 				art.name = name;
 				return art;
 			}
-			if (Ser.IsSerializableClass(t) && classDepth < MaxClassDepth)
+			if (Serialization.IsSerializableClass(t) && classDepth < MaxClassDepth)
 			{
-				var o = Ser.Create(t);
+				var o = Serialization.Create(t);
 				Fill(o, host, depth, classDepth + 1);
 				return o;
 			}
