@@ -13,8 +13,8 @@ namespace GameServer
 {
 	public class Server
 	{
-		// An 8x8 transparent PNG: every book image (cover, preview, loading, banner).
 		private static readonly JsonSerializerOptions readable = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+		// An 8x8 transparent PNG: every book image (cover, preview, loading, banner).
 		private static readonly byte[] blankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAgAAAAICAYAAADED76LAAAAE0lEQVR42mP4//8/Az7MMDIUAAADdb9BN237hgAAAABJRU5ErkJggg==");
 
 		private readonly HttpListener listener = new HttpListener();
