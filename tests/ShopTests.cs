@@ -92,7 +92,7 @@ public class ShopTests
 			h.Do("tap UiPurchaseProviderItem#2.purchaseButton");
 			h.Run(() => h.game.CurrentPopup == null);
 			Assert.True(BookManager.profile.subscription);
-			Assert.Equal((int)PurchaseProvider.Charkhoone, (int)BookManager.profile.subscriptionProvider);
+			Assert.Equal(PurchaseProvider.Charkhoone, BookManager.profile.subscriptionProvider);
 
 			h.Do("tap State_Vitrine.OnGemLabelClick");
 			h.Run(() => h.Find<Popup_Shop>() != null);
