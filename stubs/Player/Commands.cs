@@ -44,7 +44,7 @@ public static class Commands
 
 	static IEnumerable<Component> Live()
 	{
-		return Engine.Roots.ToList().SelectMany(root => root.GetComponentsInChildren<Component>(false)).Where(c => !Covered(c.transform));
+		return Engine.Roots.SelectMany(root => root.GetComponentsInChildren<Component>(false)).Where(c => !Covered(c.transform));
 	}
 
 	/// <summary>The current state covers what the Game holds before it, as the player draws the Game's children in order.</summary>
