@@ -83,13 +83,13 @@ namespace UnityEngine
 					}
 					continue;
 				}
-				var y = top.Current;
-				if (y is IEnumerator nested)
+				var yielded = top.Current;
+				if (yielded is IEnumerator nested)
 				{
 					stack.Push(nested);
 					continue;
 				}
-				if (y is Coroutine other)
+				if (yielded is Coroutine other)
 				{
 					if (other.done) continue;
 					wait = Wait.Routine;
@@ -97,12 +97,12 @@ namespace UnityEngine
 					return;
 				}
 				waitFrame = Engine.frameCount;
-				if (y is WaitForSeconds w)
+				if (yielded is WaitForSeconds w)
 				{
 					wait = Wait.Seconds;
 					resumeTime = Engine.time + w.seconds;
 				}
-				else if (y is WaitForEndOfFrame)
+				else if (yielded is WaitForEndOfFrame)
 				{
 					wait = Wait.EndOfFrame;
 					if (Engine.endPass) waitFrame++;
